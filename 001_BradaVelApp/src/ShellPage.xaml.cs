@@ -1,0 +1,42 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using BradaVel.App.Services;
+using BradaVel.App.Views;
+
+namespace BradaVel.App;
+
+/// <summary>
+/// NavigationView plus the frame it drives.
+/// </summary>
+public sealed partial class ShellPage : Page
+{
+    private readonly IAuthState auth;
+    private readonly INavigationService navigation;
+
+    public ShellPage()
+    {
+        this.InitializeComponent();
+
+        auth = (IAuthState)App.Services.GetService(typeof(IAuthState))!;
+        navigation = (INavigationService)App.Services.GetService(typeof(INavigationService))!;
+
+        navigation.Attach(ContentFrame);
+
+        auth.Changed += (_, _) => RouteToRoot();
+        RouteToRoot();
+    }
+
+    private void RouteToRoot()
+    {
+        var wanted = auth.IsSignedIn ? typeof(HomePage) : typeof(LoginPage);
+        // Skipping navigation to the page already shown keeps a repeated Changed from stacking a
+        // second instance.
+        if (ContentFrame.Content?.GetType() != wanted)
+        {
+            ContentFrame.Navigate(wanted);
+        }
+
+        // Always cleared, so Back cannot return from home to login or the reverse.
+        ContentFrame.BackStack.Clear();
+    }
+}

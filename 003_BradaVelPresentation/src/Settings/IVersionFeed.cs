@@ -1,0 +1,9 @@
+namespace BradaVel.Presentation.Settings;
+
+public interface IVersionFeed
+{
+    /// <summary>
+    /// Null when no release is published or the feed gives none.
+    /// </summary>
+    Task<PublishedRelease?> LatestAsync(CancellationToken cancellation = default);
+}

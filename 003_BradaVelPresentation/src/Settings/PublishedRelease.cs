@@ -1,0 +1,3 @@
+namespace BradaVel.Presentation.Settings;
+
+public readonly record struct PublishedRelease(string Version, string DownloadUrl, string Notes);
