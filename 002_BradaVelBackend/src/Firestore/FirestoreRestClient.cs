@@ -7,7 +7,6 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using BradaVel.Backend.Auth;
-using BradaVel.Core.Sync;
 
 namespace BradaVel.Backend.Firestore;
 

@@ -19,7 +19,7 @@ public sealed class FirestoreCourseDataSource : ICourseDataSource
     }
 
     /// <inheritdoc />
-    public async Task<(IReadOnlyList<Course> Courses, CourseLoadOutcome Outcome)> LoadAsync(CancellationToken cancellation = default)
+    public async Task<(IReadOnlyList<Course>? Courses, CourseLoadOutcome Outcome)> LoadAsync(CancellationToken cancellation = default)
     {
         // A catalogue failure can only arrive as FirestoreUnavailableException; other exceptions
         // reach the caller.
@@ -32,12 +32,12 @@ public sealed class FirestoreCourseDataSource : ICourseDataSource
         {
             // No course list is returned on failure; the page shows only the offline or
             // unavailable state.
-            return (null, ex.Outcome == FirestoreOutcome.Offline ? CourseLoadOutcome.Offline : CourseLoadOutcome.Unavailable);
+            return (null, ex.Outcome == FirestoreOutcome.Offline ? CourseLoadOutcome.Offline : CourseLoadOutcome.Error);
         }
 
         if (this.mine is null)
         {
-            return (bundled, CourseLoadOutcome.Loaded);
+            return (bundled, CourseLoadOutcome.Ok);
         }
 
         // A failed overlay read is not an error: the bundled courses load alone and report Loaded,
@@ -48,6 +48,6 @@ public sealed class FirestoreCourseDataSource : ICourseDataSource
             : (IReadOnlyList<Course>)bundled;
         // Stale only when the overlay came from cache; the bundled catalogue has no freshness of
         // its own.
-        return (courses, overlay.Succeeded && overlay.Value!.Freshness == Freshness.Cached ? CourseLoadOutcome.Stale : CourseLoadOutcome.Loaded);
+        return (courses, overlay.Succeeded && overlay.Value!.Freshness == Freshness.Cached ? CourseLoadOutcome.OkFromCache : CourseLoadOutcome.Ok);
     }
 }

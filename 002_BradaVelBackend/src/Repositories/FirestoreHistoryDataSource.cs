@@ -45,7 +45,7 @@ public sealed class FirestoreHistoryDataSource : IHistoryDataSource
         var result = await this.rides.LoadAllAsync(cancellation);
         // A cached read still returns the rides but marks the page Stale; any failure gives no
         // rides and a mapped outcome.
-        return result.Succeeded ? (result.Value!.Value, result.Value.Freshness is Freshness.Cached ? HistoryLoadOutcome.Stale : HistoryLoadOutcome.Loaded) : (null, Map(result.Outcome));
+        return result.Succeeded ? (result.Value!.Value, result.Value.Freshness is Freshness.Cached ? HistoryLoadOutcome.OkFromCache : HistoryLoadOutcome.Ok) : (null, Map(result.Outcome));
     }
 
     /// <inheritdoc />
@@ -62,12 +62,12 @@ public sealed class FirestoreHistoryDataSource : IHistoryDataSource
 
     /// <summary>
     /// Unauthenticated and PermissionDenied both show as signed out; anything else not offline is
-    /// Unavailable.
+    /// Error.
     /// </summary>
     private static HistoryLoadOutcome Map(FirestoreOutcome outcome) => outcome switch
     {
         FirestoreOutcome.Offline => HistoryLoadOutcome.Offline,
         FirestoreOutcome.Unauthenticated or FirestoreOutcome.PermissionDenied => HistoryLoadOutcome.SignedOut,
-        _ => HistoryLoadOutcome.Unavailable,
+        _ => HistoryLoadOutcome.Error,
     };
 }

@@ -72,7 +72,7 @@ public sealed class FirestoreHomeDataSource : IHomeDataSource
         var queued = nextWorkouts is null ? null : await nextWorkouts.LoadAsync(cancellation);
         // With no entitlement repository the athlete is never Pro.
         var isPro = entitlements is not null && (await entitlements.LoadAsync(cancellation)).IsPro;
-        return (new FirestoreHomeDataSource(profile.Value.Value, history.Value!.Value, plan, queued, isPro), stale ? HomeLoadOutcome.Stale : HomeLoadOutcome.Loaded);
+        return (new FirestoreHomeDataSource(profile.Value.Value, history.Value!.Value, plan, queued, isPro), stale ? HomeLoadOutcome.OkFromCache : HomeLoadOutcome.Ok);
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ public sealed class FirestoreLibraryDataSource : ILibraryDataSource
 
         // Stale follows the saved workouts only, since they alone carry a freshness.
         var stale = saved.Value!.Freshness == Freshness.Cached;
-        return (new LibraryContent(catalogTask.Result, saved.Value.Value, entitlementTask.Result, stale), stale ? LibraryLoadOutcome.Stale : LibraryLoadOutcome.Loaded);
+        return (new LibraryContent(catalogTask.Result, saved.Value.Value, entitlementTask.Result, stale), stale ? LibraryLoadOutcome.OkFromCache : LibraryLoadOutcome.Ok);
     }
 
     /// <inheritdoc />
@@ -66,6 +66,6 @@ public sealed class FirestoreLibraryDataSource : ILibraryDataSource
     {
         FirestoreOutcome.Offline => LibraryLoadOutcome.Offline,
         FirestoreOutcome.Unauthenticated or FirestoreOutcome.PermissionDenied => LibraryLoadOutcome.SignedOut,
-        _ => LibraryLoadOutcome.Unavailable,
+        _ => LibraryLoadOutcome.Error,
     };
 }

@@ -20,7 +20,7 @@ public sealed class FirestorePlanDataSource : IPlanDataSource
         var result = await this.plans.LoadActiveAsync(ftpWatts, cancellation);
         // A cached read keeps the plan but marks it Stale; a failure gives no plan and a mapped
         // outcome.
-        return result.Succeeded ? (result.Value!.Value, result.Value.Freshness is Freshness.Cached ? PlanLoadOutcome.Stale : PlanLoadOutcome.Loaded) : (null, Map(result.Outcome));
+        return result.Succeeded ? (result.Value!.Value, result.Value.Freshness is Freshness.Cached ? PlanLoadOutcome.OkFromCache : PlanLoadOutcome.Ok) : (null, Map(result.Outcome));
     }
 
     /// <inheritdoc />
@@ -37,12 +37,12 @@ public sealed class FirestorePlanDataSource : IPlanDataSource
 
     /// <summary>
     /// Both auth failures show as signed out; every failure not offline or auth-related shows as
-    /// Unavailable.
+    /// Error.
     /// </summary>
     private static PlanLoadOutcome Map(FirestoreOutcome outcome) => outcome switch
     {
         FirestoreOutcome.Offline => PlanLoadOutcome.Offline,
         FirestoreOutcome.Unauthenticated or FirestoreOutcome.PermissionDenied => PlanLoadOutcome.SignedOut,
-        _ => PlanLoadOutcome.Unavailable,
+        _ => PlanLoadOutcome.Error,
     };
 }

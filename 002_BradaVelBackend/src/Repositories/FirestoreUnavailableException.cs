@@ -1,7 +1,6 @@
 namespace BradaVel.Backend.Repositories;
 
 using BradaVel.Backend.Firestore;
-using BradaVel.Core.Data;
 
 /// <summary>
 /// Raised when Firestore genuinely could not answer and nothing usable was cached -

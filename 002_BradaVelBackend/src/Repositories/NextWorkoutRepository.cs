@@ -37,7 +37,7 @@ public sealed class NextWorkoutRepository : INextWorkoutStore
         return result.Succeeded;
     }
 
-    public async Task<(bool Saved, NextWorkout? Displaced)> QueueReplacingAsync(
+    public async Task<(bool Written, NextWorkout? Displaced)> QueueReplacingAsync(
         NextWorkout workout, CancellationToken cancellation = default)
     {
         // Read first, write second. This is not a transaction: another device could queue between the two and be

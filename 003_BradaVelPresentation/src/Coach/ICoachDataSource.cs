@@ -13,7 +13,7 @@ namespace BradaVel.Presentation.Coach;
 /// </summary>
 public interface ICoachDataSource
 {
-    Task<CoachContext> LoadAsync(CancellationToken cancellation = default);
+    Task<CoachContext?> LoadAsync(CancellationToken cancellation = default);
 
     Task<bool> GrantConsentAsync(CancellationToken cancellation = default);
 

@@ -7,6 +7,6 @@ namespace BradaVel.Presentation.Courses;
 /// </summary>
 public interface ICourseDataSource
 {
-    Task<(IReadOnlyList<Course> Courses, CourseLoadOutcome Outcome)> LoadAsync(
+    Task<(IReadOnlyList<Course>? Courses, CourseLoadOutcome Outcome)> LoadAsync(
         CancellationToken cancellation = default);
 }

@@ -430,14 +430,14 @@ public sealed partial class HomeViewModel : ObservableObject
                 PlanDayState.Rest => plan.Name + " · Rest day",
                 PlanDayState.EventDay => "Ride day",
                 PlanDayState.AfterEvent => "Plan complete 🎉",
-                _ => plan.Status == PlanStatus.WentWell ? "Plan complete 🎉" : "Suggested for today",
+                _ => plan.Status == PlanStatus.Completed ? "Plan complete 🎉" : "Suggested for today",
             };
     }
 
     private static string SessionContext(Core.Plan.TrainingPlan plan, ScheduledWorkout scheduled)
     {
         // Only a training plan counts its weeks and workouts; any other plan is named by itself.
-        if (plan.Kind != PlanKind.TrainingPlan)
+        if (plan.Kind != PlanKind.Plan)
         {
             return plan.Name;
         }

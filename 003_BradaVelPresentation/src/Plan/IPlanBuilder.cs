@@ -7,7 +7,7 @@ public interface IPlanBuilder
     /// <summary>
     /// The generated plan is not stored until SaveAsync is called.
     /// </summary>
-    Task<TrainingPlan> GenerateAsync(
+    Task<TrainingPlan?> GenerateAsync(
         PlanGoal goal, PlanIntensity intensity, int weeks, int daysPerWeek,
         CancellationToken cancellation = default);
 

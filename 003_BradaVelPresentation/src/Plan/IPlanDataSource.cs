@@ -8,7 +8,7 @@ public interface IPlanDataSource
     /// <summary>
     /// FTP in watts, used to express the plan's targets in absolute watts.
     /// </summary>
-    Task<(TrainingPlan Plan, PlanLoadOutcome Outcome)> LoadAsync(
+    Task<(TrainingPlan? Plan, PlanLoadOutcome Outcome)> LoadAsync(
         int ftpWatts, CancellationToken cancellation = default);
     /// <summary>
     /// Both the plan id and the scheduled id are needed to pick out one session.

@@ -7,5 +7,5 @@ public interface IRideFileExporter
     /// <summary>
     /// Weight in kilograms goes into the exported file alongside the ride data.
     /// </summary>
-    string Export(Ride ride, int riderWeightKg);
+    string? Export(Ride ride, int riderWeightKg);
 }

@@ -15,7 +15,10 @@ public enum RideCompletionState
     Saved,
     Failed,
     Discarded,
-    /// <summary>There was nothing to save; not a failure.</summary>
+    /// <summary>
+    /// There was nothing to save; not a failure: <c>BuildRide()</c> came back null, the session
+    /// joined no sample.
+    /// </summary>
     NothingToSave,
 }
 

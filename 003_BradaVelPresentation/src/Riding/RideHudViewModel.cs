@@ -163,7 +163,7 @@ public sealed partial class RideHudViewModel : ObservableObject, IFinishedRide
     /// The ride to persist for this workout — recorded metrics paired with the
     /// workout’s planned metrics, tagged with the plan it was done under.
     /// </summary>
-    public Ride BuildRide(string? planId = null, string? scheduledWorkoutId = null)
+    public Ride? BuildRide(string? planId = null, string? scheduledWorkoutId = null)
     {
         // A free ride has no plan to compare against, so no planned metrics are attached.
         var planned = Workout.IsFreeRide

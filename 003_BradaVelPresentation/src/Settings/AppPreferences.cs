@@ -9,8 +9,8 @@ namespace BradaVel.Presentation.Settings;
 public sealed record AppPreferences
 {
     public ThemeMode Theme { get; init; }
-    public BradaVel.Core.Data.UserProfile CachedProfile { get; init; }
-    public string DismissedUpdateVersion { get; init; }
+    public BradaVel.Core.Data.UserProfile? CachedProfile { get; init; }
+    public string DismissedUpdateVersion { get; init; } = string.Empty;
 
     // Show only the trainer-calibration "Test rides", hiding real workouts. Off by default.
     public bool ShowTestRides { get; init; }

@@ -1,6 +1,6 @@
-namespace BradaVel.Presentation.History;
+namespace BradaVel.Core.Workouts;
 
 /// <summary>One labelled value in a metrics grid.</summary>
 /// <param name="Value">"186", "1:12:03", "22.4".</param>
 /// <param name="Label">"bpm avg", "moving", "km/h".</param>
-public sealed record DetailStat(string Value, string Label);
+public sealed record StatItem(string Value, string Label);

@@ -1,0 +1,13 @@
+namespace BradaVel.Core.Training;
+
+/// <summary>The rider's days: their time zone and the day their week starts on.</summary>
+public sealed class TrainingCalendar(TimeZoneInfo timeZone, DayOfWeek firstDayOfWeek)
+{
+    public TimeZoneInfo TimeZone { get; } = timeZone;
+    public DayOfWeek FirstDayOfWeek { get; } = firstDayOfWeek;
+
+    /// <summary>The local day an instant falls on.</summary>
+    public DateOnly DayOf(DateTimeOffset instant) => DateOnly.FromDateTime(TimeZoneInfo.ConvertTime(instant, TimeZone).DateTime);
+
+    public DateOnly DayOfEpochMillis(long epochMillis) => DayOf(DateTimeOffset.FromUnixTimeMilliseconds(epochMillis));
+}
