@@ -25,6 +25,7 @@ public static class StandIn
         app.MapGoogleOAuth();
         app.MapFirestore();
         app.MapListen();
+        app.MapVersionFeed();
         await app.StartAsync();
         return app;
     }

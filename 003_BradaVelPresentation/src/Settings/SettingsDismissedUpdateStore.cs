@@ -5,7 +5,7 @@ public sealed class SettingsDismissedUpdateStore(ISettingsStore settings) : IDis
 {
     public string Dismissed
     {
-        get => throw new NotImplementedException();
-        set => throw new NotImplementedException();
+        get => settings.Load().DismissedUpdateVersion;
+        set => settings.Save(settings.Load() with { DismissedUpdateVersion = value });
     }
 }
