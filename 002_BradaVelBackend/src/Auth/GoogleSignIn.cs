@@ -98,7 +98,7 @@ public sealed class GoogleSignIn
     /// <summary>The Google authorization URL, asking for the openid, email and profile scopes.</summary>
     internal Uri AuthorizationUrl(PkceChallenge pkce, string redirectUri)
         => new(string.Concat(
-            "https://accounts.google.com/o/oauth2/v2/auth",
+            OAuthHost("accounts.google.com"), "/o/oauth2/v2/auth",
             "?client_id=", Uri.EscapeDataString(this.oauth.ClientId),
             "&redirect_uri=", Uri.EscapeDataString(redirectUri),
             "&response_type=code&scope=openid%20email%20profile",
@@ -126,7 +126,7 @@ public sealed class GoogleSignIn
         }
 
         using var content = new FormUrlEncodedContent(body);
-        using var response = await this.http.PostAsync(new Uri("https://oauth2.googleapis.com/token"),
+        using var response = await this.http.PostAsync(new Uri(OAuthHost("oauth2.googleapis.com") + "/token"),
             content, cancellation);
         var text = await response.Content.ReadAsStringAsync(cancellation);
         if (!response.IsSuccessStatusCode)
@@ -140,6 +140,15 @@ public sealed class GoogleSignIn
         // exchange.
         return JsonNode.Parse(text)?["id_token"]?.GetValue<string>();
     }
+
+    /// <summary>
+    /// BRADAVEL_GOOGLE_OAUTH_HOST (<c>host:port</c>) points both OAuth endpoints at a local
+    /// stand-in, which serves them under Google's own paths.
+    /// </summary>
+    private static string OAuthHost(string service) =>
+        Environment.GetEnvironmentVariable("BRADAVEL_GOOGLE_OAUTH_HOST") is { Length: > 0 } host
+            ? $"http://{host}"
+            : $"https://{service}";
 
     private static string Describe(string body)
     {

@@ -17,6 +17,12 @@ public sealed class SqliteDocumentCache : IDocumentCache, IDisposable
     private readonly SqliteConnection connection;
 
     /// <summary>
+    /// One connection serves every repository, and the data sources read several collections at
+    /// once; SQLite connections take one caller at a time.
+    /// </summary>
+    private readonly System.Threading.Lock gate = new();
+
+    /// <summary>
     /// Without an override, the file sits under the user's local application data folder, in a
     /// BradaVel directory that is created if missing.
     /// </summary>
@@ -51,6 +57,7 @@ public sealed class SqliteDocumentCache : IDocumentCache, IDisposable
     /// </summary>
     public void Replace(string userId, string collection, IReadOnlyList<FirestoreDocument> documents)
     {
+        using var scope = gate.EnterScope();
         try
         {
             // Every SQLite error is swallowed, so a cache write that fails shows no error.
@@ -80,6 +87,7 @@ public sealed class SqliteDocumentCache : IDocumentCache, IDisposable
 
     public void Put(string userId, string collection, FirestoreDocument document)
     {
+        using var scope = gate.EnterScope();
         try
         {
             using var transaction = connection.BeginTransaction();
@@ -93,6 +101,7 @@ public sealed class SqliteDocumentCache : IDocumentCache, IDisposable
 
     public void Remove(string userId, string collection, string documentId)
     {
+        using var scope = gate.EnterScope();
         try
         {
             using var command = connection.CreateCommand();
@@ -113,6 +122,7 @@ public sealed class SqliteDocumentCache : IDocumentCache, IDisposable
     /// </summary>
     public IReadOnlyList<FirestoreDocument> Read(string userId, string collection)
     {
+        using var scope = gate.EnterScope();
         var documents = new List<FirestoreDocument>();
         try
         {
@@ -143,6 +153,7 @@ public sealed class SqliteDocumentCache : IDocumentCache, IDisposable
     /// </summary>
     public void Clear(string userId)
     {
+        using var scope = gate.EnterScope();
         try
         {
             using var command = connection.CreateCommand();

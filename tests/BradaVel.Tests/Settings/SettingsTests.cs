@@ -107,7 +107,7 @@ public sealed class SettingsTests : IDisposable
     [Fact]
     public async Task AnUnreachableFeedGivesNoRelease()
     {
-        using var offline = new HttpClient(new ThrowingHandler());
+        using var offline = new HttpClient(Network.Unreachable());
         Assert.Null(await new HttpVersionFeed(offline).LatestAsync());
     }
 
@@ -160,11 +160,5 @@ public sealed class SettingsTests : IDisposable
         second.Dispose();
         Assert.Equal([true, false], calls);
         Assert.Equal(0, awake.Holders);
-    }
-
-    private sealed class ThrowingHandler : HttpMessageHandler
-    {
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
-            throw new HttpRequestException("offline");
     }
 }

@@ -1,0 +1,13 @@
+namespace BradaVel.Tests.Support;
+
+/// <summary>Passes requests to the stand-in until <see cref="Down"/> cuts the network.</summary>
+public sealed class Network() : DelegatingHandler(new SocketsHttpHandler())
+{
+    public bool Down { get; set; }
+
+    /// <summary>A network that is down from the start.</summary>
+    public static Network Unreachable() => new() { Down = true };
+
+    protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellation) =>
+        Down ? throw new HttpRequestException("network down") : base.SendAsync(request, cancellation);
+}
