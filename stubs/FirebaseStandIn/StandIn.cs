@@ -25,6 +25,8 @@ public static class StandIn
         app.MapGoogleOAuth();
         app.MapFirestore();
         app.MapListen();
+        app.MapAi();
+        app.SeedCatalogs();
         app.MapVersionFeed();
         await app.StartAsync();
         return app;

@@ -10,11 +10,11 @@ public sealed class SavedWorkoutRepository
 {
     private const string Collection = "savedWorkouts";
     private readonly FirestoreRestClient firestore;
-    private readonly Func<string> currentUserId;
+    private readonly Func<string?> currentUserId;
     private readonly IDocumentCache? cache;
     private readonly IPendingWriteStore? pending;
 
-    public SavedWorkoutRepository(FirestoreRestClient firestore, Func<string> currentUserId,
+    public SavedWorkoutRepository(FirestoreRestClient firestore, Func<string?> currentUserId,
         IDocumentCache? cache = null, IPendingWriteStore? pending = null)
     {
         this.firestore = firestore;

@@ -30,12 +30,12 @@ public sealed class TrainingPlanRepository
 
     /// <summary>The plan currently in effect (if any), with ScheduledWorkouts bound to
     /// the ride's FTP so their targets resolve.</summary>
-    public async Task<FirestoreResult<Loaded<TrainingPlan>>> LoadActiveAsync(int ftpWatts, CancellationToken cancellation = default(CancellationToken))
+    public async Task<FirestoreResult<Loaded<TrainingPlan?>>> LoadActiveAsync(int ftpWatts, CancellationToken cancellation = default(CancellationToken))
     {
-        string uid = currentUserId();
+        string? uid = currentUserId();
         if (uid == null)
         {
-            return new FirestoreResult<Loaded<TrainingPlan>>(null, FirestoreOutcome.Unauthenticated, null);
+            return new FirestoreResult<Loaded<TrainingPlan?>>(null, FirestoreOutcome.Unauthenticated, null);
         }
 
         // Lists at most 300 plans; any beyond that are not seen and are not cached.
@@ -45,7 +45,7 @@ public sealed class TrainingPlanRepository
             // The full listing replaces the cached collection, which also removes plans deleted on
             // the server.
             cache?.Replace(uid, Collection, result.Value);
-            return new FirestoreResult<Loaded<TrainingPlan>>(new Loaded<TrainingPlan>(Active(result.Value, ftpWatts), Freshness.Live), FirestoreOutcome.Ok, null);
+            return new FirestoreResult<Loaded<TrainingPlan?>>(new Loaded<TrainingPlan?>(Active(result.Value, ftpWatts), Freshness.Live), FirestoreOutcome.Ok, null);
         }
 
         // Falls back to the cache only when offline. Other failures, such as permission errors,
@@ -56,18 +56,18 @@ public sealed class TrainingPlanRepository
             IReadOnlyList<FirestoreDocument> cached = cache.Read(uid, Collection);
             if (cached.Count > 0)
             {
-                return new FirestoreResult<Loaded<TrainingPlan>>(new Loaded<TrainingPlan>(Active(cached, ftpWatts), Freshness.Cached), FirestoreOutcome.Ok, null);
+                return new FirestoreResult<Loaded<TrainingPlan?>>(new Loaded<TrainingPlan?>(Active(cached, ftpWatts), Freshness.Cached), FirestoreOutcome.Ok, null);
             }
         }
 
-        return new FirestoreResult<Loaded<TrainingPlan>>(null, result.Outcome, result.RawError);
+        return new FirestoreResult<Loaded<TrainingPlan?>>(null, result.Outcome, result.RawError);
     }
 
     /// <summary>Set the whole document — the generated plan, or an edited one. FTP is
     /// not stored; it's always bound from the ride at load time.</summary>
     public async Task<FirestoreResult<bool>> SaveAsync(TrainingPlan plan, CancellationToken cancellation = default(CancellationToken))
     {
-        string uid = currentUserId();
+        string? uid = currentUserId();
         if (uid == null)
         {
             return new FirestoreResult<bool>(value: false, FirestoreOutcome.Unauthenticated, null);
@@ -133,7 +133,7 @@ public sealed class TrainingPlanRepository
     /// auto-complete.</summary>
     public async Task<FirestoreResult<bool>> AbandonAsync(string planId, CancellationToken cancellation = default(CancellationToken))
     {
-        string uid = currentUserId();
+        string? uid = currentUserId();
         if (uid == null)
         {
             return new FirestoreResult<bool>(value: false, FirestoreOutcome.Unauthenticated, null);
@@ -152,7 +152,7 @@ public sealed class TrainingPlanRepository
     /// <summary>Mark the plan finished.</summary>
     public async Task<FirestoreResult<bool>> CompleteAsync(string planId, CancellationToken cancellation = default(CancellationToken))
     {
-        string uid = currentUserId();
+        string? uid = currentUserId();
         if (uid == null)
         {
             return new FirestoreResult<bool>(value: false, FirestoreOutcome.Unauthenticated, null);
@@ -169,7 +169,7 @@ public sealed class TrainingPlanRepository
     /// filters out since there's only ever supposed to be one active at a time.</summary>
     public async Task<FirestoreResult<IReadOnlyList<TrainingPlan>>> LoadAllAsync(int ftpWatts, CancellationToken cancellation = default(CancellationToken))
     {
-        string uid = currentUserId();
+        string? uid = currentUserId();
         if (uid == null)
         {
             return new FirestoreResult<IReadOnlyList<TrainingPlan>>(null, FirestoreOutcome.Unauthenticated, null);
@@ -193,8 +193,8 @@ public sealed class TrainingPlanRepository
     /// marks that scheduled workout completed. No-op when it has no tag.</summary>
     public async Task<bool> LinkRideAsync(Ride ride, CancellationToken cancellation = default(CancellationToken))
     {
-        string planId = ride.PlanId;
-        string scheduledId;
+        string? planId = ride.PlanId;
+        string? scheduledId;
         // A ride without both a plan id and a scheduled workout id returns false without touching
         // the store. The same false comes back when the patch fails.
         if (planId != null)
@@ -215,7 +215,7 @@ public sealed class TrainingPlanRepository
     /// </summary>
     private async Task<FirestoreResult<bool>> PatchScheduledAsync(string planId, Func<IReadOnlyList<ScheduledWorkout>, IReadOnlyList<ScheduledWorkout>> mutate, CancellationToken cancellation)
     {
-        string uid = currentUserId();
+        string? uid = currentUserId();
         if (uid == null)
         {
             return new FirestoreResult<bool>(value: false, FirestoreOutcome.Unauthenticated, null);

@@ -181,7 +181,7 @@ public sealed partial class HistoryViewModel : ObservableObject
     private void Build(IReadOnlyList<Ride> rides)
     {
         var now = clock();
-        var units = source.Profile.Units;
+        var units = source.Profile?.Units ?? Units.Metric;
         RideCount = rides.Count;
         var months = new List<HistoryMonth>();
         // Rides with no start time (zero or negative millis) are left out of the month groups but

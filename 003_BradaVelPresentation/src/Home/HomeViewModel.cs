@@ -105,7 +105,7 @@ public sealed partial class HomeViewModel : ObservableObject
     public IReadOnlyList<RecentRideRow> Recent { get; private set; } = [];
 
     /// <summary>Whether the coach's introduction is still to be shown.</summary>
-    public bool ShowCoachIntro => !source.Profile.CoachIntroDismissed;
+    public bool ShowCoachIntro => source.Profile?.CoachIntroDismissed != true;
 
     /// <summary>Whether to offer a plan: no rides this week and no active plan.</summary>
     public bool OfferPlanWeek { get; private set; }
@@ -129,12 +129,12 @@ public sealed partial class HomeViewModel : ObservableObject
     public RideRequest? StartRequest { get; private set; }
 
     /// <summary>The ISO weekday the week starts on - 7 for Sunday, 1 otherwise.</summary>
-    public int FirstWeekdayIso => source.Profile.FirstDayOfTheWeek == FirstDayOfTheWeek.Sunday ? 7 : 1;
+    public int FirstWeekdayIso => source.Profile?.FirstDayOfTheWeek == FirstDayOfTheWeek.Sunday ? 7 : 1;
 
     public void Refresh()
     {
         var now = clock();
-        var profile = source.Profile;
+        var profile = source.Profile ?? new UserProfile();
 
         StatLine = string.Format(
             System.Globalization.CultureInfo.InvariantCulture,

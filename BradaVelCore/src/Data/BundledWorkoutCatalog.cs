@@ -29,5 +29,34 @@ public sealed record BundledWorkout(WorkoutDefinition Workout, WorkoutTier Tier,
 public sealed class BundledWorkoutCatalog(Func<CancellationToken, Task<IReadOnlyList<BundledWorkoutDoc>>> fetch)
 {
     /// <summary>Empty when the fetch fails: an empty catalogue counts as a failed bundled read.</summary>
-    public Task<IReadOnlyList<BundledWorkout>> WorkoutsAsync(int ftpWatts, CancellationToken cancellation = default) => throw new NotImplementedException();
+    public async Task<IReadOnlyList<BundledWorkout>> WorkoutsAsync(int ftpWatts, CancellationToken cancellation = default)
+    {
+        IReadOnlyList<BundledWorkoutDoc> docs;
+        try
+        {
+            docs = await fetch(cancellation);
+        }
+        catch (Exception)
+        {
+            // The library still opens on the saved workouts; the caller reads empty as a failed read.
+            return [];
+        }
+
+        return [.. docs.OrderBy(d => d.SortOrder).Select(d => new BundledWorkout(
+            new WorkoutDefinition
+            {
+                Id = d.Id,
+                Name = d.Name,
+                Description = d.Description,
+                Intervals = [.. d.Intervals.Select(i => new WorkoutIntervalDef
+                {
+                    Name = i.Name,
+                    DurationSeconds = i.DurationSeconds,
+                    TargetPowerPercentFtp = i.PercentFtp,
+                })],
+            }.WithFtp(ftpWatts),
+            d.Tier,
+            d.Focus,
+            d.SortOrder))];
+    }
 }

@@ -10,34 +10,26 @@ public interface IRideWriting
     Task DeleteRideAsync(string id);
 }
 
-/// <summary>A ride as a FIT activity file.</summary>
-public static class RideFitExport
-{
-    public static byte[] FitData(Ride ride, int riderWeightKg, TimeZoneInfo? timeZone) => throw new NotImplementedException();
-}
-
 public enum ActivityImportError
 {
     Unreadable,
 }
 
+/// <summary>An activity file that could not be imported, with what to tell the rider.</summary>
 public sealed class ActivityImportException(ActivityImportError error, string fileName)
     : Exception($"{fileName}: {error}")
 {
     public ActivityImportError Error { get; } = error;
     public string FileName { get; } = fileName;
-    public string RiderMessage => throw new NotImplementedException();
+
+    /// <summary>Names the file, as the rider may have picked several.</summary>
+    public string RiderMessage => $"{FileName} isn't an activity file we can read.";
 }
 
+/// <summary>What an import did: saved a new ride, replaced a poorer copy of it, or found it there already.</summary>
 public abstract record ActivityImportOutcome
 {
     public sealed record Imported(Ride Ride) : ActivityImportOutcome;
     public sealed record Upgraded(Ride Ride) : ActivityImportOutcome;
     public sealed record AlreadyThere(Ride Ride) : ActivityImportOutcome;
-}
-
-public static class ActivityImporter
-{
-    public static Task<ActivityImportOutcome> ImportFileAsync(byte[] data, string fileName, UserProfile? profile,
-        IReadOnlyList<Ride> existing, IRideWriting writer) => throw new NotImplementedException();
 }

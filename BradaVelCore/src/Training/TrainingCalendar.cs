@@ -10,4 +10,7 @@ public sealed class TrainingCalendar(TimeZoneInfo timeZone, DayOfWeek firstDayOf
     public DateOnly DayOf(DateTimeOffset instant) => DateOnly.FromDateTime(TimeZoneInfo.ConvertTime(instant, TimeZone).DateTime);
 
     public DateOnly DayOfEpochMillis(long epochMillis) => DayOf(DateTimeOffset.FromUnixTimeMilliseconds(epochMillis));
+
+    /// <summary>The first day of the rider's week that holds <paramref name="day"/>.</summary>
+    public DateOnly WeekStart(DateOnly day) => day.AddDays(-(((int)day.DayOfWeek - (int)FirstDayOfWeek + 7) % 7));
 }

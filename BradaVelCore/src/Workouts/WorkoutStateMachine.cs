@@ -19,16 +19,53 @@ public sealed class WorkoutProgress
     public WorkoutState State { get; init; }
 }
 
-/// <summary>Maps elapsed time onto a workout's intervals.</summary>
+/// <summary>
+/// Maps elapsed time onto a workout's intervals. An interval covers the seconds from its start up to,
+/// not including, its end, so a jump to an interval's start (a skip) already shows that interval.
+/// </summary>
 public sealed class WorkoutStateMachine(WorkoutDefinition workout)
 {
     public bool IsFreeRide => workout.IsFreeRide;
 
-    public WorkoutProgress ProgressAtElapsed(int elapsedSeconds, WorkoutState state) => throw new NotImplementedException();
+    /// <summary>A free ride has no interval, target or countdown; only its time runs.</summary>
+    public WorkoutProgress ProgressAtElapsed(int elapsedSeconds, WorkoutState state)
+    {
+        if (IsFreeRide)
+        {
+            return new WorkoutProgress { TotalElapsedSeconds = elapsedSeconds, State = state };
+        }
 
-    public bool IsCompleteAtElapsed(int elapsedSeconds) => throw new NotImplementedException();
+        int index = IntervalIndexAtElapsed(elapsedSeconds);
+        WorkoutIntervalDef interval = workout.Intervals[index];
+        int end = StartSecondsOfInterval(index) + interval.DurationSeconds;
+        return new WorkoutProgress
+        {
+            TargetPowerWatts = interval.TargetPowerWatts,
+            TotalElapsedSeconds = elapsedSeconds,
+            IntervalRemainingSeconds = Math.Max(0, end - elapsedSeconds),
+            CurrentIntervalIndex = index,
+            TotalIntervals = workout.Intervals.Length,
+            CurrentIntervalName = interval.Name,
+            State = state,
+        };
+    }
 
-    public int IntervalIndexAtElapsed(int elapsedSeconds) => throw new NotImplementedException();
+    /// <summary>A free ride never completes by itself; the rider stops it.</summary>
+    public bool IsCompleteAtElapsed(int elapsedSeconds) =>
+        !IsFreeRide && elapsedSeconds >= workout.TotalDurationSeconds;
 
-    public int StartSecondsOfInterval(int index) => throw new NotImplementedException();
+    /// <summary>Past the end the last interval stays current, so the final second keeps its target.</summary>
+    public int IntervalIndexAtElapsed(int elapsedSeconds)
+    {
+        int index = 0;
+        int end = workout.Intervals.Length > 0 ? workout.Intervals[0].DurationSeconds : 0;
+        while (index < workout.Intervals.Length - 1 && elapsedSeconds >= end)
+        {
+            index++;
+            end += workout.Intervals[index].DurationSeconds;
+        }
+        return index;
+    }
+
+    public int StartSecondsOfInterval(int index) => workout.Intervals.Take(index).Sum(i => i.DurationSeconds);
 }

@@ -26,6 +26,7 @@ public static class StandInServer
         var host = new Uri(app.Urls.First()).Authority;
         Environment.SetEnvironmentVariable("FIREBASE_AUTH_EMULATOR_HOST", host);
         Environment.SetEnvironmentVariable("FIRESTORE_EMULATOR_HOST", host);
+        Environment.SetEnvironmentVariable("BRADAVEL_AI_URL", $"http://{host}/v1/messages");
         Environment.SetEnvironmentVariable("BRADAVEL_GOOGLE_OAUTH_HOST", host);
         Environment.SetEnvironmentVariable("BRADAVEL_UPDATE_FEED_URL", $"http://{host}{FirebaseStandIn.VersionFeed.Path}");
         return app;
