@@ -9,9 +9,9 @@ public sealed class TrainerDiagnosticsRepository
 {
     private const string Collection = "trainerDiagnostics";
     private readonly FirestoreRestClient firestore;
-    private readonly Func<string> currentUserId;
+    private readonly Func<string?> currentUserId;
 
-    public TrainerDiagnosticsRepository(FirestoreRestClient firestore, Func<string> currentUserId)
+    public TrainerDiagnosticsRepository(FirestoreRestClient firestore, Func<string?> currentUserId)
     {
         this.firestore = firestore;
         this.currentUserId = currentUserId;

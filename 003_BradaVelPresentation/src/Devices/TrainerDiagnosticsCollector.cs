@@ -6,7 +6,7 @@ namespace BradaVel.Presentation.Devices;
 public sealed class TrainerDiagnosticsCollector
 {
     private readonly SensorHub hub;
-    private readonly Func<string> trainerName;
+    private readonly Func<string?> trainerName;
     private readonly Func<TrainerControlMode?> controlMode;
     private readonly Func<long> nowMs;
     private readonly string appVersion;
@@ -20,7 +20,7 @@ public sealed class TrainerDiagnosticsCollector
 
     public TrainerDiagnosticsCollector(
         SensorHub hub,
-        Func<string> trainerName,
+        Func<string?> trainerName,
         Func<TrainerControlMode?> controlMode,
         Func<long> nowMs,
         string appVersion,
