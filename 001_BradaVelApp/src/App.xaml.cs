@@ -67,7 +67,7 @@ public partial class App : Application
             sp.GetRequiredService<FirebaseConfig>(),
             sp.GetRequiredService<FirebaseAuthSession>()));
         // Local SQLite document cache + pending-write store make writes offline-first.
-        services.AddSingleton<IDocumentCache>(_ => new SqliteDocumentCache(dbPath: null));
+        services.AddSingleton<IDocumentCache>(_ => new SqliteDocumentCache(overridePath: null));
         services.AddSingleton(sp => new UserProfileRepository(
             sp.GetRequiredService<FirestoreRestClient>(),
             () => sp.GetRequiredService<FirebaseAuthSession>().UserId,
@@ -77,7 +77,7 @@ public partial class App : Application
         services.AddSingleton<IChangeNotifier>(sp => new FirestoreListener(
             sp.GetRequiredService<FirebaseAuthSession>(),
             sp.GetRequiredService<FirebaseConfig>()));
-        services.AddSingleton<IPendingWriteStore>(_ => new SqlitePendingWriteStore(dbPath: null));
+        services.AddSingleton<IPendingWriteStore>(_ => new SqlitePendingWriteStore(overridePath: null));
         services.AddSingleton(sp => new RideRepository(
             sp.GetRequiredService<FirestoreRestClient>(),
             () => sp.GetRequiredService<FirebaseAuthSession>().UserId,
@@ -120,7 +120,7 @@ public partial class App : Application
             () => sp.GetRequiredService<FirebaseAuthSession>().UserId));
         services.AddSingleton(sp => new TrainerDiagnosticsCollector(
             sp.GetRequiredService<SensorHub>(),
-            () => sp.GetRequiredService<BleCoordinator>().ConnectedName(DeviceType.FitnessMachine),
+            () => sp.GetRequiredService<BleCoordinator>().ConnectedName(DeviceType.SmartTrainer),
             () => sp.GetRequiredService<BleCoordinator>().Trainer?.Mode,
             () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
             AppInfo.Version,

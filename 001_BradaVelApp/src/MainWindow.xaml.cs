@@ -37,7 +37,7 @@ public sealed partial class MainWindow : Window
 
         // Apply the saved theme before the first page is painted.
         SettingsPage.ApplyTheme(
-            ((ISettingsStore)App.Services.GetService(typeof(ISettingsStore))!).Load().Theme);
+            ((ISettingsStore)App.Services.GetService(typeof(ISettingsStore))!).Load().Theme, this);
     }
 
     private void RestorePlacement()

@@ -39,4 +39,22 @@ public sealed partial class ShellPage : Page
         // Always cleared, so Back cannot return from home to login or the reverse.
         ContentFrame.BackStack.Clear();
     }
+
+    /// <summary>
+    /// The built-in settings item has no tag, so it is told apart by IsSettingsInvoked. An item no
+    /// page answers (books) does nothing.
+    /// </summary>
+    private void OnItemInvoked(NavigationView sender, NavigationViewItemInvokedEventArgs args)
+    {
+        var page = args.IsSettingsInvoked ? typeof(SettingsPage) : (args.InvokedItemContainer?.Tag as string) switch
+        {
+            "settings" => typeof(SettingsPage),
+            "courses" => typeof(CoursesPage),
+            _ => null,
+        };
+        if (page is not null && ContentFrame.Content?.GetType() != page)
+        {
+            navigation.Navigate(page);
+        }
+    }
 }

@@ -78,7 +78,7 @@ public sealed partial class CourseRidePage : Page
 
         // Hardware means a connected trainer or power meter. This is read once, so a device that
         // connects mid ride changes neither the sensors nor the status wording.
-        usingRealTrainer = coordinator.IsConnected(BradaVel.Core.Ble.DeviceType.Trainer) ||
+        usingRealTrainer = coordinator.IsConnected(BradaVel.Core.Ble.DeviceType.SmartTrainer) ||
                            coordinator.IsConnected(BradaVel.Core.Ble.DeviceType.PowerMeter);
         // Seeds the reference check in OnSecond; a trainer that appears or changes later is
         // re-armed there.
@@ -106,7 +106,8 @@ public sealed partial class CourseRidePage : Page
             ride,
             (IRideStore)App.Services.GetService(typeof(IRideStore))!,
             (IRideFileExporter)App.Services.GetService(typeof(IRideFileExporter))!,
-            weightKg: profile.WeightKg);
+            riderWeightKg: profile.WeightKg,
+            isSimulated: !usingRealTrainer);
 
         CourseName.Text = request.Course.Name;
         this.preview = BradaVel.Core.Courses.CoursePreviewFactory.Preview(request.Course);
@@ -272,7 +273,7 @@ public sealed partial class CourseRidePage : Page
 
         SummaryMessage.Text = completion.Message;
         var saved = completion.State == RideCompletionState.Saved;
-        var error = completion.State == RideCompletionState.Error;
+        var error = completion.State == RideCompletionState.Failed;
 
         // After a save, Save and Discard stay and Done hides. A retryable failure relabels Save as
         // "Try again". In the error state both buttons are disabled and Done is hidden.

@@ -42,7 +42,7 @@ public sealed partial class SettingsPage : Page
             return;
         }
 
-        if (!profile.Succeeded || profile.Value.Freshness == Backend.Repositories.Freshness.FromCache)
+        if (!profile.Succeeded || profile.Value.Freshness == Backend.Repositories.Freshness.Cached)
         {
             ShowStatus(InfoBarSeverity.Informational, "Showing your last known settings — changes will sync when you are back online.");
         }
@@ -67,10 +67,10 @@ public sealed partial class SettingsPage : Page
         {
             // Offline is reported as informational because the change is still kept on this PC.
             ShowStatus(
-                result.Outcome == Backend.Firestore.FirestoreOutcome.TemporarilyOffline
+                result.Outcome == Backend.Firestore.FirestoreOutcome.Offline
                     ? InfoBarSeverity.Informational
                     : InfoBarSeverity.Warning,
-                result.Outcome == Backend.Firestore.FirestoreOutcome.TemporarilyOffline
+                result.Outcome == Backend.Firestore.FirestoreOutcome.Offline
                     ? "Saved on this PC. It will sync when you are back online."
                     : "Could not save that change to your account.");
         }
@@ -215,9 +215,10 @@ public sealed partial class SettingsPage : Page
         if (!loading && model is not null) model.DisplayTargetsAsPercent = PercentToggle.IsOn;
     }
 
-    internal static void ApplyTheme(ThemeMode theme)
+    /// <param name="window">The window being built, which App.Window does not name until its constructor returns.</param>
+    internal static void ApplyTheme(ThemeMode theme, Window? window = null)
     {
-        if (App.Window?.Content is FrameworkElement root)
+        if ((window ?? App.Window)?.Content is FrameworkElement root)
         {
             root.RequestedTheme = theme switch
             {

@@ -33,7 +33,7 @@ public interface IAnthropicMessaging
 /// Posts Messages API requests to the app's AI proxy, which holds the Anthropic key and admits a
 /// rider by the same Firebase ID token the web app sends.
 /// </summary>
-public sealed class AnthropicHttpClient(HttpClient http, Func<CancellationToken, Task<string?>> idToken) : IAnthropicMessaging
+public sealed class AnthropicHttpClient(HttpClient http, Func<CancellationToken, Task<string>> idToken) : IAnthropicMessaging
 {
     private const string Model = "claude-sonnet-4-5";
 

@@ -26,7 +26,7 @@ internal sealed class PlanRig(Rider rider, HttpClient? firestoreHttp = null) : I
     public TrainingPlanRepository Plans => new(Firestore, () => rider.Session.UserId, Cache);
 
     /// <summary>The app's AI client, pointed at the stand-in by BRADAVEL_AI_URL.</summary>
-    public IAnthropicMessaging Ai => new AnthropicHttpClient(StandInServer.Http, rider.Session.GetIdTokenAsync);
+    public IAnthropicMessaging Ai => new AnthropicHttpClient(StandInServer.Http, async c => await rider.Session.GetIdTokenAsync(c) ?? "");
 
     public FirestorePlanBuilder Builder(IAnthropicMessaging? ai = null) =>
         new(new AiTrainingPlanService(ai ?? Ai), Plans, Rides, Profiles, () => DateTimeOffset.UtcNow, TimeZoneInfo.Local);
@@ -196,7 +196,7 @@ public sealed class PlanTests
     public async Task WizardFailsWhenTheAiProxyRefusesTheRider()
     {
         using var rig = await PlanRig.NewAsync();
-        var wizard = new PlanWizardViewModel(rig.Builder(new AnthropicHttpClient(StandInServer.Http, _ => Task.FromResult<string?>("not-a-token"))));
+        var wizard = new PlanWizardViewModel(rig.Builder(new AnthropicHttpClient(StandInServer.Http, _ => Task.FromResult("not-a-token"))));
 
         await wizard.GenerateAsync();
 
