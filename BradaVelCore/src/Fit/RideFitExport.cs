@@ -24,7 +24,10 @@ public static class RideFitExport
     {
         var samples = RecordedDataPoints.Parse(ride.DataPointsJson);
         uint start = FitProtocol.Time(ride.StartedAtMillis);
-        uint end = start + (uint)ride.DurationSeconds;
+        // A skipped interval leaves a gap in the records: the ride ends at its last record, and its
+        // elapsed time spans the gap while its timer time counts only the seconds ridden.
+        uint end = samples.Count > 0 ? FitProtocol.Time(samples[^1].TimestampMillis) : start + (uint)ride.DurationSeconds;
+        long elapsed = (end - start) * 1000L;
         long millis = ride.DurationSeconds * 1000L;
         long distance = (long)Math.Round(ride.DistanceMeters * 100);
         var file = new FitWriter();
@@ -52,7 +55,7 @@ public static class RideFitExport
         file.Message(3, FitProtocol.Lap,
         [
             new(FitProtocol.Timestamp, BaseUInt32, end), new(254, BaseUInt16, 0), new(0, BaseEnum, 9), new(1, BaseEnum, 1),
-            new(2, BaseUInt32, start), new(7, BaseUInt32, millis), new(8, BaseUInt32, millis), new(9, BaseUInt32, distance),
+            new(2, BaseUInt32, start), new(7, BaseUInt32, elapsed), new(8, BaseUInt32, millis), new(9, BaseUInt32, distance),
             new(15, BaseUInt8, HeartRate(ride.AvgHeartRate)), new(16, BaseUInt8, HeartRate(ride.MaxHeartRate)),
             new(17, BaseUInt8, ride.AvgCadence), new(19, BaseUInt16, ride.AvgPowerWatts), new(20, BaseUInt16, ride.MaxPowerWatts),
             new(24, BaseEnum, 7), new(25, BaseEnum, 2),
@@ -62,7 +65,7 @@ public static class RideFitExport
         file.Message(4, FitProtocol.Session,
         [
             new(FitProtocol.Timestamp, BaseUInt32, end), new(254, BaseUInt16, 0), new(0, BaseEnum, 8), new(1, BaseEnum, 1),
-            new(2, BaseUInt32, start), new(5, BaseEnum, 2), new(7, BaseUInt32, millis), new(8, BaseUInt32, millis), new(9, BaseUInt32, distance),
+            new(2, BaseUInt32, start), new(5, BaseEnum, 2), new(7, BaseUInt32, elapsed), new(8, BaseUInt32, millis), new(9, BaseUInt32, distance),
             new(16, BaseUInt8, HeartRate(ride.AvgHeartRate)), new(17, BaseUInt8, HeartRate(ride.MaxHeartRate)),
             new(18, BaseUInt8, ride.AvgCadence), new(20, BaseUInt16, ride.AvgPowerWatts), new(21, BaseUInt16, ride.MaxPowerWatts),
             new(25, BaseUInt16, 0), new(26, BaseUInt16, 1), new(34, BaseUInt16, ride.NormalizedPowerWatts),
@@ -70,7 +73,7 @@ public static class RideFitExport
             new(45, BaseUInt16, ride.FtpWatts), new(48, BaseUInt32, (long)Math.Round(ride.Kilojoules * 1000)),
         ]);
         // The local timestamp is what lets a reader show the ride at the rider's own wall-clock time.
-        TimeSpan offset = (timeZone ?? TimeZoneInfo.Local).GetUtcOffset(ride.StartedAt.AddSeconds(ride.DurationSeconds));
+        TimeSpan offset = (timeZone ?? TimeZoneInfo.Local).GetUtcOffset(ride.StartedAt.AddSeconds(end - start));
         // total timer time, one session, type manual, event activity, event type stop.
         file.Message(5, FitProtocol.Activity,
         [

@@ -67,7 +67,7 @@ public static class WeeklyStats
         return new WeekTotals(
             week.Count,
             week.Sum(r => r.DurationSeconds),
-            week.Sum(r => (int)Math.Round(RideTraining.Tss(r), MidpointRounding.AwayFromZero)));
+            week.Sum(r => TrainingStress.Whole(RideTraining.Tss(r))));
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ public sealed class RecordingSampler(long startEpochMillis, int? maxSamples, int
         secondsSinceUpdate = 0;
     }
 
-    /// <summary>Records the given second with the latest readings, stamped at its wall-clock time.</summary>
+    /// <summary>Records the given second with the latest readings, stamped at the start plus that many seconds.</summary>
     public void SampleUpTo(int elapsedSeconds, int targetWatts)
     {
         if (samples.Count > 0 && elapsedSeconds <= samples[^1].ElapsedSeconds) return;

@@ -55,7 +55,7 @@ public static class RidePowerSeries
         var perPoint = Math.Max(1, (int)Math.Ceiling(samples.Count / (double)Math.Max(maxPoints, 1)));
         return [.. samples.Chunk(perPoint).Select(run => new RidePowerSample(
             run[0].ElapsedSeconds,
-            (int)Math.Round(run.Average(s => s.PowerWatts), MidpointRounding.AwayFromZero)))];
+            TrainingStress.Whole(run.Average(s => s.PowerWatts))))];
     }
 }
 
