@@ -10,17 +10,14 @@ public sealed class StandInHeartRateStrap(string id, string name)
 
     public int HeartRate { get; set; } = 120;
 
-    /// <summary>Off the chest the strap still notifies, but says it has no skin contact.</summary>
-    public bool OnChest { get; set; } = true;
-
     /// <summary>
     /// One measurement: flags (bit 0 a 16-bit value, bit 2 contact detection supported, bit 1
-    /// contact detected), then the heart rate, little-endian.
+    /// contact detected: the strap is worn), then the heart rate, little-endian.
     /// </summary>
     public void Tick()
     {
         bool wide = HeartRate > byte.MaxValue;
-        byte flags = (byte)(0x04 | (OnChest ? 0x02 : 0) | (wide ? 0x01 : 0));
+        byte flags = (byte)(0x06 | (wide ? 0x01 : 0));
         Notify(HeartRateMeasurement, wide ? [flags, (byte)HeartRate, (byte)(HeartRate >> 8)] : [flags, (byte)HeartRate]);
     }
 }

@@ -11,7 +11,6 @@ public sealed class StandInTrainer : StandInDevice
     private const ushort ControlPoint = 0x2AD9;
 
     private const byte RequestControl = 0x00;
-    private const byte Reset = 0x01;
     private const byte StartOrResume = 0x07;
     private const byte StopOrPause = 0x08;
     private const byte SetIndoorBikeSimulation = 0x11;
@@ -129,7 +128,7 @@ public sealed class StandInTrainer : StandInDevice
     private byte Answer(StandInLink link, byte[] value)
     {
         byte opCode = value[0];
-        if (opCode is not (RequestControl or Reset or StartOrResume or StopOrPause or SetIndoorBikeSimulation)) return OpCodeNotSupported;
+        if (opCode is not (RequestControl or StartOrResume or StopOrPause or SetIndoorBikeSimulation)) return OpCodeNotSupported;
         // Control belongs to one client at a time; every other op code needs it first.
         if (opCode == RequestControl)
         {
@@ -141,12 +140,6 @@ public sealed class StandInTrainer : StandInDevice
         if (controller != link) return ControlNotPermitted;
         switch (opCode)
         {
-            case Reset when value.Length == 1:
-                // A reset puts the trainer back to its defaults and releases control.
-                controller = null;
-                IsRunning = false;
-                (GradePercent, WindSpeedMetersPerSecond, RollingResistance, WindResistanceKgPerMeter) = (0, 0, 0.004, 0.51);
-                return Success;
             case StartOrResume when value.Length == 1:
                 IsRunning = true;
                 return Success;

@@ -11,8 +11,7 @@ using WinRadio = Windows.Devices.Radios.Radio;
 
 /// <summary>
 /// The BLE radio through Windows.Devices.Bluetooth. Devices are named by their Bluetooth address
-/// (12 hex digits), services and characteristics by their full UUID ("00001826-0000-1000-8000-00805f9b34fb");
-/// the 16- and 32-bit short forms ("1826") are accepted too.
+/// (12 hex digits), services and characteristics by their full UUID ("00001826-0000-1000-8000-00805f9b34fb").
 /// </summary>
 public sealed class WinRtBleTransport : IBleTransport
 {
@@ -53,10 +52,6 @@ public sealed class WinRtBleTransport : IBleTransport
             ?? throw new InvalidOperationException($"No Bluetooth LE device at {deviceId}.");
         return new Connection(device, deviceId);
     }
-
-    /// <summary>The 16- and 32-bit forms sit in the Bluetooth base UUID.</summary>
-    private static Guid Uuid(string id) =>
-        id.Length is 4 or 8 ? Guid.Parse(id.PadLeft(8, '0') + "-0000-1000-8000-00805f9b34fb") : Guid.Parse(id);
 
     private async Task WatchRadioAsync()
     {
@@ -217,7 +212,7 @@ public sealed class WinRtBleTransport : IBleTransport
 
         private async Task<GattCharacteristic?> CharacteristicAsync(string serviceId, string characteristicId, CancellationToken cancellation)
         {
-            (Guid Service, Guid Characteristic) key = (Uuid(serviceId), Uuid(characteristicId));
+            (Guid Service, Guid Characteristic) key = (Guid.Parse(serviceId), Guid.Parse(characteristicId));
             if (characteristics.TryGetValue(key, out var known))
             {
                 return known;

@@ -21,12 +21,14 @@ public sealed class StandingConnectLoop(IBleTransport transport, BleCoordinator 
             .Select(role => (Role: role, Device: savedDevices.Get(role)))
             .Where(saved => saved.Device is not null && !coordinator.IsConnected(saved.Role))
             .ToList();
-        // A radio that is off or absent connects nothing, so it is not asked to.
-        var allBack = transport.Radio is not (BleRadio.Off or BleRadio.Absent);
+        // A radio that is off or absent connects nothing, so it is not asked to; otherwise every
+        // role is tried, so a trainer left switched off does not keep the strap away.
+        var radioOn = transport.Radio is not (BleRadio.Off or BleRadio.Absent);
+        var allBack = radioOn;
         foreach (var (role, device) in missing)
         {
-            if (!allBack) break;
-            allBack = await coordinator.ConnectAsync(role, device!.Id);
+            if (!radioOn) break;
+            allBack &= await coordinator.ConnectAsync(role, device!.Id);
         }
         ticksAway = allBack ? 0 : ticksAway + 1;
     }

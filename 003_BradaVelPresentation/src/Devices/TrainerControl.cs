@@ -54,8 +54,11 @@ public sealed class TrainerControl
     /// <summary>True once the trainer has granted control and has not taken it back.</summary>
     public bool CanControl => Mode == TrainerControlMode.Ftms && granted;
 
-    /// <summary>A grade the trainer has not accepted yet is waiting to be sent again.</summary>
-    public bool NeedsResendTick => Mode == TrainerControlMode.Ftms && unsentGrade is not null;
+    /// <summary>
+    /// A grade the trainer has not accepted yet is waiting to be sent again; not while a request is
+    /// still out, or ticks faster than a silent trainer's timeout would queue sends without end.
+    /// </summary>
+    public bool NeedsResendTick => Mode == TrainerControlMode.Ftms && unsentGrade is not null && oneAtATime.CurrentCount > 0;
 
     /// <summary>
     /// Only a trainer whose Fitness Machine control point takes our subscription is controlled; any

@@ -56,8 +56,10 @@ public sealed class DeviceJobTests
     {
         using var rig = new DeviceRig();
         await rig.Coordinator.ConnectAsync(DeviceType.SmartTrainer, rig.Trainer.Id);
+        await rig.Coordinator.ConnectAsync(DeviceType.HeartRate, rig.Strap.Id);
         var loop = new StandingConnectLoop(rig.Radio, rig.Coordinator, rig.Saved);
         rig.Trainer.Vanish();
+        rig.Strap.DropLinks();
         var delays = new List<double>();
         for (var i = 0; i < 6; i++)
         {
@@ -65,6 +67,8 @@ public sealed class DeviceJobTests
             delays.Add(loop.NextDelaySeconds);
         }
         Assert.Equal([4, 8, 16, 32, 60, 60], delays);
+        // The trainer staying away does not keep the strap from coming back.
+        Assert.True(rig.Coordinator.IsConnected(DeviceType.HeartRate));
 
         rig.Trainer.Reappear();
         rig.Radio.Radio = BleRadio.Off;
