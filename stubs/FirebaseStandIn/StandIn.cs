@@ -1,6 +1,6 @@
 // Stands in for the Firebase services the app talks to (Identity Toolkit, secure token, Google
-// OAuth, Firestore REST and its listen stream), all on one loopback address; the entry point both
-// the command line and in-process tests use.
+// OAuth, Firestore REST and its listen stream) and for the app's AI proxy and version feed, all on
+// one loopback address; the entry point both the command line and in-process tests use.
 namespace FirebaseStandIn;
 
 /// <summary>Starts the stand-in inside the calling process, so tests need no separate program.</summary>

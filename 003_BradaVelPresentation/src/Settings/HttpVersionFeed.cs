@@ -10,7 +10,7 @@ namespace BradaVel.Presentation.Settings;
 public sealed class HttpVersionFeed(HttpClient http) : IVersionFeed
 {
     /// <summary>The feed's address; the default is a placeholder until the app has a release host.</summary>
-    public static Uri Address =>
+    private static Uri Address =>
         new(Environment.GetEnvironmentVariable("BRADAVEL_UPDATE_FEED_URL") is { Length: > 0 } url
             ? url
             : "https://YOUR_RELEASE_HOST/bradavel/latest.json");

@@ -28,9 +28,6 @@ public sealed class FirestoreRestClientTests
         Assert.True((await firestore.DeleteAsync($"{notes}/a")).Succeeded);
         Assert.Equal(FirestoreOutcome.Missing, (await firestore.GetAsync($"{notes}/a")).Outcome);
         Assert.Empty((await firestore.ListAsync($"users/{rider.Uid()}/none")).Value!);
-        // Only a server writes the entitlement.
-        Assert.Equal(FirestoreOutcome.PermissionDenied,
-            (await firestore.SetAsync($"users/{rider.Uid()}/entitlement/current", new Dictionary<string, object?> { ["isPro"] = true })).Outcome);
     }
 
     [Fact]

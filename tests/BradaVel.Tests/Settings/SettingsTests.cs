@@ -99,9 +99,9 @@ public sealed class SettingsTests : IDisposable
         await check.CheckAsync("0.0.1");
         Assert.Null(check.Available);
 
-        await new UpdateCheck(new HttpVersionFeed(StandInServer.Http), new SettingsDismissedUpdateStore(new JsonSettingsStore(Path.Combine(dir, "other.json"))))
-            .CheckAsync("999.0.0");
-        Assert.Null(check.Available);
+        var newer = new UpdateCheck(new HttpVersionFeed(StandInServer.Http), new SettingsDismissedUpdateStore(new JsonSettingsStore(Path.Combine(dir, "other.json"))));
+        await newer.CheckAsync("999.0.0");
+        Assert.Null(newer.Available);
     }
 
     [Fact]
