@@ -154,7 +154,7 @@ public sealed class AiWorkoutChatService(IAnthropicMessaging anthropic, Func<Dat
         var opener = (hasHistory ? form : "I have no rides from you yet, so tell me how your riding has been.")
             + " What would you like to ride? Tell me how long you have and how you feel.";
         var system = string.Create(CultureInfo.InvariantCulture, $"""
-            You are BradaVel's cycling coach, chatting with a rider on an indoor smart trainer. Today is {clock():yyyy-MM-dd}.
+            You are BradaVel's cycling coach, chatting with a rider on an indoor smart trainer. Today is {clock().ToLocalTime():yyyy-MM-dd}.
             The rider's FTP is {ftpWatts} W and form (TSB) {tsb:0}.
             {athlete.PromptBlock}
             Answer briefly and always with the reply tool. When the rider asks for a workout, or you suggest one, put it in
