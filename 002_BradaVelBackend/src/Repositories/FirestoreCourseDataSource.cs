@@ -5,7 +5,7 @@ using BradaVel.Core.Courses;
 using BradaVel.Presentation.Courses;
 
 /// <summary>The Courses page over the bundled catalogue and the athlete's cloud overlay, the
-/// athlete's own courses first. A failed catalogue read is the page's offline or unavailable state;
+/// athlete's own courses first. A failed catalogue read is the page's Offline or Error state;
 /// a failed overlay read leaves the catalogue alone.</summary>
 public sealed class FirestoreCourseDataSource : ICourseDataSource
 {
@@ -30,8 +30,8 @@ public sealed class FirestoreCourseDataSource : ICourseDataSource
         }
         catch (FirestoreUnavailableException ex)
         {
-            // No course list is returned on failure; the page shows only the offline or
-            // unavailable state.
+            // No course list is returned on failure; the page shows only the Offline or Error
+            // state.
             return (null, ex.Outcome == FirestoreOutcome.Offline ? CourseLoadOutcome.Offline : CourseLoadOutcome.Error);
         }
 
@@ -40,14 +40,14 @@ public sealed class FirestoreCourseDataSource : ICourseDataSource
             return (bundled, CourseLoadOutcome.Ok);
         }
 
-        // A failed overlay read is not an error: the bundled courses load alone and report Loaded,
-        // not Stale.
+        // A failed overlay read is not an error: the bundled courses load alone and report Ok,
+        // not OkFromCache.
         var overlay = await this.mine.LoadAllAsync(cancellation);
         var courses = overlay.Succeeded
             ? [.. overlay.Value!.Value, .. bundled]
             : (IReadOnlyList<Course>)bundled;
-        // Stale only when the overlay came from cache; the bundled catalogue has no freshness of
-        // its own.
+        // OkFromCache only when the overlay came from cache; the bundled catalogue has no
+        // freshness of its own.
         return (courses, overlay.Succeeded && overlay.Value!.Freshness == Freshness.Cached ? CourseLoadOutcome.OkFromCache : CourseLoadOutcome.Ok);
     }
 }

@@ -43,8 +43,8 @@ public sealed class FirestoreHistoryDataSource : IHistoryDataSource
     public async Task<(IReadOnlyList<Ride>? Rides, HistoryLoadOutcome Outcome)> LoadAsync(CancellationToken cancellation = default)
     {
         var result = await this.rides.LoadAllAsync(cancellation);
-        // A cached read still returns the rides but marks the page Stale; any failure gives no
-        // rides and a mapped outcome.
+        // A cached read still returns the rides but marks the page OkFromCache; any failure gives
+        // no rides and a mapped outcome.
         return result.Succeeded ? (result.Value!.Value, result.Value.Freshness is Freshness.Cached ? HistoryLoadOutcome.OkFromCache : HistoryLoadOutcome.Ok) : (null, Map(result.Outcome));
     }
 

@@ -58,8 +58,8 @@ public sealed class FirestoreHomeDataSource : IHomeDataSource
             return (null, Map(history.Outcome));
         }
 
-        // Stale if either the profile or the rides came from cache, even when the other read was
-        // fresh.
+        // OkFromCache if either the profile or the rides came from cache, even when the other read
+        // was fresh.
         var stale = profile.Value!.Freshness == Freshness.Cached || history.Value!.Freshness == Freshness.Cached;
         TrainingPlan? plan = null;
         if (plans is not null)
@@ -76,7 +76,7 @@ public sealed class FirestoreHomeDataSource : IHomeDataSource
     }
 
     /// <summary>
-    /// Unlike the other pages, an unrecognised failure here maps to Error rather than Unavailable.
+    /// Both auth failures show as signed out; anything else not offline is Error.
     /// </summary>
     private static HomeLoadOutcome Map(FirestoreOutcome outcome) => outcome switch
     {

@@ -49,7 +49,7 @@ public sealed class FirestoreLibraryDataSource : ILibraryDataSource
             return (null, LibraryLoadOutcome.Offline); // an honest offline - not an empty library
         }
 
-        // Stale follows the saved workouts only, since they alone carry a freshness.
+        // OkFromCache follows the saved workouts only, since they alone carry a freshness.
         var stale = saved.Value!.Freshness == Freshness.Cached;
         return (new LibraryContent(catalogTask.Result, saved.Value.Value, entitlementTask.Result, stale), stale ? LibraryLoadOutcome.OkFromCache : LibraryLoadOutcome.Ok);
     }

@@ -18,8 +18,8 @@ public sealed class FirestorePlanDataSource : IPlanDataSource
     {
         // Targets come back scaled to the FTP passed in, not the FTP the plan was stored with.
         var result = await this.plans.LoadActiveAsync(ftpWatts, cancellation);
-        // A cached read keeps the plan but marks it Stale; a failure gives no plan and a mapped
-        // outcome.
+        // A cached read keeps the plan but marks it OkFromCache; a failure gives no plan and a
+        // mapped outcome.
         return result.Succeeded ? (result.Value!.Value, result.Value.Freshness is Freshness.Cached ? PlanLoadOutcome.OkFromCache : PlanLoadOutcome.Ok) : (null, Map(result.Outcome));
     }
 
