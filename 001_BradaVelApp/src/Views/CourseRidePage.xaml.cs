@@ -106,8 +106,7 @@ public sealed partial class CourseRidePage : Page
             ride,
             (IRideStore)App.Services.GetService(typeof(IRideStore))!,
             (IRideFileExporter)App.Services.GetService(typeof(IRideFileExporter))!,
-            riderWeightKg: profile.WeightKg,
-            isSimulated: !usingRealTrainer);
+            riderWeightKg: profile.WeightKg);
 
         CourseName.Text = request.Course.Name;
         this.preview = BradaVel.Core.Courses.CoursePreviewFactory.Preview(request.Course);
@@ -263,7 +262,10 @@ public sealed partial class CourseRidePage : Page
         SummaryTitle.Text = ride.IsFinished ? "Course complete" : "Ride finished";
         SummaryStats.Text = $"{ride.Time}  ·  {ride.Distance}  ·  {ride.Ascent} climbed";
 
-        await completion.FinishAsync();
+        // Rendered before the await too, so an automatic save shows as saving while it runs.
+        var finishing = completion.FinishAsync();
+        RenderSummary();
+        await finishing;
         RenderSummary();
     }
 
@@ -272,18 +274,18 @@ public sealed partial class CourseRidePage : Page
         if (completion is null) return;
 
         SummaryMessage.Text = completion.Message;
-        var saved = completion.State == RideCompletionState.Saved;
-        var error = completion.State == RideCompletionState.Failed;
+        var saving = completion.State == RideCompletionState.Saving;
+        var open = saving || completion.State is RideCompletionState.AwaitingDecision or RideCompletionState.Failed;
 
-        // After a save, Save and Discard stay and Done hides. A retryable failure relabels Save as
-        // "Try again". In the error state both buttons are disabled and Done is hidden.
-        SaveButton.Visibility = saved || completion.CanRetry ? Visibility.Visible : Visibility.Collapsed;
+        // Asking offers Save and Discard; a failure relabels Save as "Try again". While saving
+        // both show disabled. Saved, discarded and nothing to save leave only Done.
+        SaveButton.Visibility = open ? Visibility.Visible : Visibility.Collapsed;
         SaveButton.Content = completion.CanRetry ? "Try again" : "Save ride";
-        DiscardButton.Visibility = saved ? Visibility.Visible : Visibility.Collapsed;
-        DoneButton.Visibility = (saved || error) ? Visibility.Collapsed : Visibility.Visible;
+        DiscardButton.Visibility = open ? Visibility.Visible : Visibility.Collapsed;
+        DoneButton.Visibility = open ? Visibility.Collapsed : Visibility.Visible;
 
-        SaveButton.IsEnabled = !error;
-        DiscardButton.IsEnabled = !error;
+        SaveButton.IsEnabled = !saving;
+        DiscardButton.IsEnabled = !saving;
         // Empty when nothing has been exported.
         ExportedPathText.Text = completion.ExportedPath is null ? string.Empty : $".fit file for Strava: {completion.ExportedPath}";
     }
