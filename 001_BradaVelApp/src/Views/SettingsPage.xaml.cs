@@ -53,10 +53,23 @@ public sealed partial class SettingsPage : Page
     }
 
     /// <summary>
+    /// The last save queued. Each save waits for it, so the saves reach the account in the order
+    /// they were made and the last change wins.
+    /// </summary>
+    Task saves = Task.CompletedTask;
+
+    /// <summary>
     /// The view model takes a synchronous callback, so the save runs without being awaited; its
     /// outcome reaches the user only through the status bar.
     /// </summary>
-    void SaveProfile(Core.Data.UserProfile profile) => _ = SaveProfileAsync(profile);
+    void SaveProfile(Core.Data.UserProfile profile) => saves = SaveAfterAsync(saves, profile);
+
+    async Task SaveAfterAsync(Task previous, Core.Data.UserProfile profile)
+    {
+        // WhenAny waits without rethrowing, so a save that threw does not stop the ones after it.
+        await Task.WhenAny(previous);
+        await SaveProfileAsync(profile);
+    }
 
     async Task SaveProfileAsync(Core.Data.UserProfile profile)
     {
@@ -262,6 +275,10 @@ public sealed partial class SettingsPage : Page
         // Re-rendering disables both buttons and resets the summary once the log is gone.
         RenderDiagnostics();
     }
+
+    /// <summary>ShellPage routes back to LoginPage when the session changes.</summary>
+    void OnSignOut(object sender, RoutedEventArgs e) =>
+        ((Backend.Auth.FirebaseAuthSession)App.Services.GetService(typeof(Backend.Auth.FirebaseAuthSession))!).SignOut();
 
     void OnBack(object sender, RoutedEventArgs e) => ((INavigationService)App.Services.GetService(typeof(INavigationService))!).GoBack();
 }
