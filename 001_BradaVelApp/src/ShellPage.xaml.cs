@@ -24,6 +24,7 @@ public sealed partial class ShellPage : Page
 
         auth.Changed += (_, _) => RouteToRoot();
         RouteToRoot();
+        _ = CheckForUpdateAsync();
     }
 
     private void RouteToRoot()
@@ -57,4 +58,29 @@ public sealed partial class ShellPage : Page
             navigation.Navigate(page);
         }
     }
+
+    /// <summary>The launch check, kept so the bar's close can record the dismissal.</summary>
+    private Presentation.Settings.UpdateCheck? updates;
+
+    /// <summary>
+    /// Checks once after launch. Offline, nothing newer or a dismissed release leaves the bar
+    /// closed.
+    /// </summary>
+    private async Task CheckForUpdateAsync()
+    {
+        updates = new Presentation.Settings.UpdateCheck(
+            (Presentation.Settings.IVersionFeed)App.Services.GetService(typeof(Presentation.Settings.IVersionFeed))!,
+            (Presentation.Settings.IDismissedUpdateStore)App.Services.GetService(typeof(Presentation.Settings.IDismissedUpdateStore))!);
+        await updates.CheckAsync(AppInfo.Version);
+        if (updates.Available is { } release)
+        {
+            UpdateBar.Title = $"BradaVel {release.Version} is available";
+            UpdateBar.Message = release.Notes;
+            UpdateLink.NavigateUri = new Uri(release.DownloadUrl);
+            UpdateBar.IsOpen = true;
+        }
+    }
+
+    /// <summary>The same release is not offered again once closed.</summary>
+    private void OnUpdateDismissed(InfoBar sender, object args) => updates?.Dismiss();
 }
