@@ -1,7 +1,8 @@
 // Stands in for an FTMS smart trainer (Bluetooth SIG Fitness Machine Service 0x1826): Indoor Bike
 // Data (0x2AD2) notifications built from the simulated rider's speed and cadence and the power the
 // trainer's resistance model asks of them, and a Fitness Machine Control Point (0x2AD9) that
-// answers each write with a Response Code indication carrying the standard's result codes.
+// answers each write with a Response Code indication carrying the standard's result codes. In ERG
+// it holds the power Set Target Power asked for instead, until a simulation takes over.
 namespace BleStandIn;
 
 public sealed class StandInTrainer : StandInDevice
@@ -11,6 +12,7 @@ public sealed class StandInTrainer : StandInDevice
     private const ushort ControlPoint = 0x2AD9;
 
     private const byte RequestControl = 0x00;
+    private const byte SetTargetPower = 0x05;
     private const byte StartOrResume = 0x07;
     private const byte StopOrPause = 0x08;
     private const byte SetIndoorBikeSimulation = 0x11;
@@ -31,6 +33,9 @@ public sealed class StandInTrainer : StandInDevice
     private readonly List<byte[]> writes = [];
     private StandInLink? controller;
     private double distanceMeters;
+
+    /// <summary>The power Set Target Power asked it to hold (ERG); null before any, and once a simulation takes over.</summary>
+    private int? targetWatts;
 
     /// <param name="controllable">False for a trainer that only broadcasts its data (no control point).</param>
     public StandInTrainer(string id, string name, bool controllable = true)
@@ -70,6 +75,7 @@ public sealed class StandInTrainer : StandInDevice
         get
         {
             if (Cadence == 0) return 0;
+            if (targetWatts is { } target) return target;
             var speed = SpeedKmh / 3.6;
             var slope = Math.Atan(GradePercent / 100);
             var force = ModelMassKg * 9.81 * (Math.Sin(slope) + RollingResistance * Math.Cos(slope))
@@ -128,7 +134,7 @@ public sealed class StandInTrainer : StandInDevice
     private byte Answer(StandInLink link, byte[] value)
     {
         byte opCode = value[0];
-        if (opCode is not (RequestControl or StartOrResume or StopOrPause or SetIndoorBikeSimulation)) return OpCodeNotSupported;
+        if (opCode is not (RequestControl or SetTargetPower or StartOrResume or StopOrPause or SetIndoorBikeSimulation)) return OpCodeNotSupported;
         // Control belongs to one client at a time; every other op code needs it first.
         if (opCode == RequestControl)
         {
@@ -147,7 +153,12 @@ public sealed class StandInTrainer : StandInDevice
             case StopOrPause when value.Length == 2 && value[1] is 0x01 or 0x02:
                 IsRunning = false;
                 return Success;
+            // Watts as a signed 16-bit value, little-endian.
+            case SetTargetPower when value.Length == 3:
+                targetWatts = (short)(value[1] | value[2] << 8);
+                return Success;
             case SetIndoorBikeSimulation when value.Length == 7:
+                targetWatts = null;
                 WindSpeedMetersPerSecond = (short)(value[1] | value[2] << 8) / 1000.0;
                 GradePercent = (short)(value[3] | value[4] << 8) / 100.0;
                 RollingResistance = value[5] / 10000.0;

@@ -126,12 +126,16 @@ public sealed class BleCoordinator(
         var name = link.Name ?? (saved?.Id == deviceId ? saved.Name : deviceId);
         link.Dropped += (_, _) => OnDropped(role, link);
         IBleConnection? replaced;
+        TrainerControl? stopping;
         lock (gate)
         {
             replaced = connections.Remove(role, out var previous) ? previous.Link : null;
             connections[role] = (link, name);
+            stopping = role == DeviceType.SmartTrainer ? trainer : null;
             if (role == DeviceType.SmartTrainer) trainer = control;
         }
+        // A workout on the replaced trainer ends before its link closes, so its diagnostics are saved.
+        stopping?.ReportStopped();
         if (replaced is not null) await replaced.DisposeAsync();
 
         savedDevices.Save(role, new SavedDevice(deviceId, name));
@@ -144,11 +148,14 @@ public sealed class BleCoordinator(
     public async Task ForgetAsync(DeviceType role)
     {
         IBleConnection? link;
+        TrainerControl? stopping;
         lock (gate)
         {
             link = connections.Remove(role, out var connected) ? connected.Link : null;
+            stopping = role == DeviceType.SmartTrainer ? trainer : null;
             if (role == DeviceType.SmartTrainer) trainer = null;
         }
+        stopping?.ReportStopped();
         if (link is not null) await link.DisposeAsync();
         savedDevices.Forget(role);
         log($"{role}: forgotten");

@@ -10,6 +10,7 @@ namespace BradaVel.Presentation.Devices;
 public sealed class TrainerControl
 {
     private const byte RequestControl = 0x00;
+    private const byte SetTargetPower = 0x05;
     private const byte StartOrResume = 0x07;
     private const byte StopOrPause = 0x08;
     private const byte SetIndoorBikeSimulation = 0x11;
@@ -80,15 +81,22 @@ public sealed class TrainerControl
     public async Task ConfigureSimPhysicsAsync(int weightKg)
     {
         if (Mode != TrainerControlMode.Ftms) return;
-        if (!started)
-        {
-            started = true;
-            ergTap(new ErgEvent.Started());
-        }
         log($"trainer: simulation for a {weightKg} kg rider");
-        if (!granted && await SendAsync([RequestControl]) != Success) return;
-        await SendAsync([StartOrResume]);
+        if (!await StartAsync()) return;
         await SendAsync(Simulation(0));
+    }
+
+    /// <summary>
+    /// ERG: the trainer holds the watts whatever the cadence. The workout's first target starts it;
+    /// later ones ask for control again only once it was lost, as <see cref="SetSimGradeAsync"/> does.
+    /// </summary>
+    public async Task SetTargetPowerAsync(int watts)
+    {
+        if (Mode != TrainerControlMode.Ftms) return;
+        if (started ? !granted && await SendAsync([RequestControl]) != Success : !await StartAsync()) return;
+        // Watts as a signed 16-bit value, little-endian.
+        await SendAsync([SetTargetPower, (byte)watts, (byte)(watts >> 8)]);
+        ergTap(new ErgEvent.TargetSet(watts));
     }
 
     /// <summary>The grade stays queued for <see cref="ResendTickAsync"/> until the trainer answers success.</summary>
@@ -110,6 +118,24 @@ public sealed class TrainerControl
         unsentGrade = null;
         await SendAsync([StopOrPause, StopParameter]);
         ReportStopped();
+    }
+
+    /// <summary>
+    /// Reports the workout Started once, then asks for control: at the workout's start even while it
+    /// is still held, as each diagnostics session records its own grant; later only once lost. Then
+    /// Start or Resume. False when control is refused.
+    /// </summary>
+    private async Task<bool> StartAsync()
+    {
+        var opening = !started;
+        if (opening)
+        {
+            started = true;
+            ergTap(new ErgEvent.Started());
+        }
+        if ((opening || !granted) && await SendAsync([RequestControl]) != Success) return false;
+        await SendAsync([StartOrResume]);
+        return true;
     }
 
     /// <summary>Wind speed 0, then the grade in hundredths of a percent (signed), then the resistances.</summary>
@@ -168,7 +194,8 @@ public sealed class TrainerControl
         if (requestOpcode == awaitingOpcode) awaiting?.TrySetResult(result);
     }
 
-    private void ReportStopped()
+    /// <summary>Also called by the coordinator when it forgets or replaces this trainer's link, so the workout's session is saved.</summary>
+    internal void ReportStopped()
     {
         if (!started) return;
         started = false;

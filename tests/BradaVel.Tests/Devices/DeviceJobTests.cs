@@ -45,7 +45,7 @@ public sealed class DeviceJobTests
         Assert.True(rig.Coordinator.Trainer!.CanControl);
         Assert.Equal(2, paired.Count);
         Assert.Equal(
-            [new ControlResponse(0, 1), new Started(), new ControlResponse(7, 1), new ControlResponse(0x11, 1), new ControlResponse(0x11, 1), new Stopped(), new ControlResponse(0, 1)],
+            [new ControlResponse(0, 1), new Started(), new ControlResponse(0, 1), new ControlResponse(7, 1), new ControlResponse(0x11, 1), new ControlResponse(0x11, 1), new Stopped(), new ControlResponse(0, 1)],
             rig.Erg);
         // What was paired survives a restart: a fresh store over the same file.
         Assert.Equal(new SavedDevice(rig.Trainer.Id, rig.Trainer.Name), new SavedDeviceStore(new JsonKeyValueStore(rig.StorePath)).Get(DeviceType.SmartTrainer));
@@ -103,7 +103,7 @@ public sealed class DeviceJobTests
     }
 
     [Fact]
-    public async Task AWorkoutOnTheTrainerIsRecordedAndSavedAsADiagnosticsSession()
+    public async Task EachWorkoutOnTheTrainerIsRecordedAndSavedAsADiagnosticsSession()
     {
         var rider = await StandInServer.NewRiderAsync();
         var repository = new TrainerDiagnosticsRepository(rider.Firestore, () => rider.Session.UserId);
@@ -138,8 +138,18 @@ public sealed class DeviceJobTests
         var summary = (IReadOnlyDictionary<string, object?>)fields["summary"]!;
         var erg = (IReadOnlyDictionary<string, object?>)fields["erg"]!;
         Assert.Equal((3L, (long)rig.Trainer.PowerWatts, 90L), (summary["samples"], summary["averagePowerWatts"], summary["averageCadence"]));
-        // Start, physics, grade and stop were each answered, none refused.
-        Assert.Equal((4L, 0L), (erg["controlResponses"], erg["refusedResponses"]));
+        // Control, start, physics, grade and stop were each answered, none refused.
+        Assert.Equal((5L, 0L), (erg["controlResponses"], erg["refusedResponses"]));
+
+        // A second workout on the same link, in ERG, ends with the trainer forgotten mid-workout.
+        await coordinator.Trainer.SetTargetPowerAsync(200);
+        rig.Trainer.Tick();
+        collector.Sample();
+        await coordinator.ForgetAsync(DeviceType.SmartTrainer);
+        Assert.True(await saving);
+        // Op 0x05: 200 W little-endian, held by the trainer; control, start and target answered.
+        Assert.Equal(new byte[] { 0x05, 200, 0 }, rig.Trainer.ControlPointWrites[^1]);
+        Assert.Equal((true, 200, new ErgSummary(1, 3, 0, 200, 0)), (recorded.ControlGranted, recorded.Summary.AveragePowerWatts, recorded.Erg));
     }
 
     [Fact]
