@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using BradaVel.Backend;
 using BradaVel.Backend.Cache;
 using BradaVel.Backend.Firestore;
@@ -7,6 +8,7 @@ using BradaVel.Core.Workouts;
 using BradaVel.Presentation.Library;
 using BradaVel.Presentation.NextWorkouts;
 using BradaVel.Tests.Support;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace BradaVel.Tests.Library;
 
@@ -58,6 +60,31 @@ public sealed class LibraryTests
 
         Assert.True(await library.DeleteAsync("my-sweet-spot"));
         Assert.Empty((await library.LoadAsync(250)).Content!.Saved);
+    }
+
+    [Fact]
+    public async Task AFreeRidersProCardIsLockedUntilTheServerGrantsPro()
+    {
+        var rider = await StandInServer.NewRiderAsync();
+        using var cache = new SqliteDocumentCache(":memory:");
+        using var pending = new SqlitePendingWriteStore(":memory:");
+        var library = new LibraryViewModel(Library(rider.Firestore, rider, cache, pending), 250);
+        LibraryCard Vo2() => library.Sections.SelectMany(s => s.Cards).Single(c => c.Id == "vo2-5x3");
+
+        await library.LoadAsync();
+
+        Assert.Equal(["Endurance", "Tempo", "VO2Max"], library.Sections.Select(s => s.Title));
+        Assert.Equal((true, "🔒"), (Vo2().IsLocked, Vo2().Badge));
+        Assert.Null(library.WorkoutFor("vo2-5x3"));
+
+        // As the server-side purchase verifier writes it.
+        var store = (await StandInServer.AppAsync()).Services.GetRequiredService<FirebaseStandIn.DocumentStore>();
+        store.Patch($"projects/{FirebaseConfig.Default.ProjectId}/databases/(default)/documents/users/{rider.Uid()}/entitlement/current",
+            new JsonObject { ["isPro"] = new JsonObject { ["booleanValue"] = true } });
+        await library.LoadAsync();
+
+        Assert.Equal((false, ""), (Vo2().IsLocked, Vo2().Badge));
+        Assert.Equal(288, library.WorkoutFor("vo2-5x3")!.Intervals[1].TargetPowerWatts);
     }
 
     [Fact]
