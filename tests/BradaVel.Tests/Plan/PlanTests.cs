@@ -225,6 +225,25 @@ public sealed class PlanTests
         Assert.Equal(plan.Id, (await rig.Plans.LoadAllAsync(250)).Value!.Single().Id);
     }
 
+    [Fact]
+    public void PlanRowsAreDueFromTheirDayTheSkipOutranksTheRideAndTheNextIsFromToday()
+    {
+        var now = DateTimeOffset.UtcNow;
+        var plan = PlanRig.Plan("p", "missed", "today", "ridden", "skipped", "later");
+        plan.ScheduledWorkouts = [.. plan.ScheduledWorkouts.Select((s, i) => s with
+        {
+            ScheduledDateMillis = now.AddDays(i - 1).ToUnixTimeMilliseconds(),
+            CompletedRideId = s.Id is "ridden" or "skipped" ? "ride" : null,
+            Skipped = s.Id == "skipped",
+        })];
+
+        var rows = PlanRow.Of(plan, now, new TrainingCalendar(TimeZoneInfo.Local, DayOfWeek.Monday));
+
+        Assert.Equal([("missed", PlanRowState.Due, false), ("today", PlanRowState.Due, true), ("ridden", PlanRowState.Done, false),
+            ("skipped", PlanRowState.Skipped, false), ("later", PlanRowState.Upcoming, false)], rows.Select(r => (r.Id, r.State, r.IsNext)));
+        Assert.Equal("0:30 · 25 TSS", rows[0].Summary);
+    }
+
     private static string State(ScheduledWorkout session) => (session.Skipped ? "skipped:" : "due:") + session.CompletedRideId;
 
     /// <summary>Runs <see cref="Before"/> ahead of the first conditional write, as another device's edit would land, and counts the 412s.</summary>
