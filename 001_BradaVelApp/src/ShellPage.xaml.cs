@@ -1,5 +1,6 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Input;
 using BradaVel.App.Services;
 using BradaVel.App.Views;
 
@@ -42,15 +43,19 @@ public sealed partial class ShellPage : Page
     }
 
     /// <summary>
-    /// The built-in settings item has no tag, so it is told apart by IsSettingsInvoked. An item no
-    /// page answers (books) does nothing.
+    /// The built-in settings item has no tag, so it is told apart by IsSettingsInvoked.
     /// </summary>
     private void OnItemInvoked(NavigationView sender, NavigationViewItemInvokedEventArgs args)
     {
         var page = args.IsSettingsInvoked ? typeof(SettingsPage) : (args.InvokedItemContainer?.Tag as string) switch
         {
             "settings" => typeof(SettingsPage),
+            "home" => typeof(HomePage),
+            "plan" => typeof(PlanPage),
+            "history" => typeof(HistoryPage),
             "courses" => typeof(CoursesPage),
+            "books" => typeof(LibraryPage),
+            "devices" => typeof(DevicesPage),
             _ => null,
         };
         if (page is not null && ContentFrame.Content?.GetType() != page)
@@ -83,4 +88,11 @@ public sealed partial class ShellPage : Page
 
     /// <summary>The same release is not offered again once closed.</summary>
     private void OnUpdateDismissed(InfoBar sender, object args) => updates?.Dismiss();
+
+    /// <summary>The hidden debug menu has no item; Ctrl+Shift+D opens it.</summary>
+    private void OnDebugInvoked(KeyboardAccelerator sender, KeyboardAcceleratorInvokedEventArgs args)
+    {
+        args.Handled = true;
+        navigation.Navigate(typeof(DebugPage));
+    }
 }

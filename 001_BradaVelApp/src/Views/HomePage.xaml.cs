@@ -1,14 +1,18 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
 using BradaVel.App.Services;
+using BradaVel.Backend.Realtime;
 using BradaVel.Backend.Repositories;
 using BradaVel.Core.Data;
 using BradaVel.Core.Training;
 using BradaVel.Presentation.Home;
 using BradaVel.Presentation.NextWorkouts;
+using BradaVel.Presentation.Riding;
+using BradaVel.Presentation.Settings;
 
 namespace BradaVel.App.Views;
 
@@ -17,15 +21,36 @@ namespace BradaVel.App.Views;
 /// </summary>
 public sealed partial class HomePage : Page
 {
+    /// <summary>What the Ride button opens; null while there is nothing to start.</summary>
+    private RideRequest? start;
+
     public HomePage()
     {
         InitializeComponent();
     }
 
-    protected override async void OnNavigatedTo(NavigationEventArgs e)
+    protected override void OnNavigatedTo(NavigationEventArgs e)
     {
         base.OnNavigatedTo(e);
+        Get<IChangeNotifier>().Changed += OnRemoteChange;
+        _ = LoadAsync(askForNumbers: e.NavigationMode != NavigationMode.Back);
+    }
 
+    protected override void OnNavigatedFrom(NavigationEventArgs e)
+    {
+        base.OnNavigatedFrom(e);
+        Get<IChangeNotifier>().Changed -= OnRemoteChange;
+    }
+
+    /// <summary>Another client's rides changed; the listen stream raises this off the UI thread.</summary>
+    private void OnRemoteChange(object? sender, string collection)
+    {
+        if (collection == "rides") DispatcherQueue.TryEnqueue(() => _ = LoadAsync(askForNumbers: false));
+    }
+
+    private async Task LoadAsync(bool askForNumbers)
+    {
+        StatusBar.IsOpen = false;
         var (home, outcome) = await FirestoreHomeDataSource.LoadAsync(
             Get<UserProfileRepository>(),
             Get<RideRepository>(),
@@ -46,6 +71,10 @@ public sealed partial class HomePage : Page
             return;
         }
 
+        // The loaded profile is the one rides, history and device pairing read from the settings.
+        var settings = Get<ISettingsStore>();
+        settings.Save(settings.Load() with { CachedProfile = home.Profile });
+
         if (outcome == HomeLoadOutcome.OkFromCache)
         {
             ShowStatus(InfoBarSeverity.Informational, "Showing what is saved on this PC. It will refresh when you are back online.");
@@ -53,7 +82,7 @@ public sealed partial class HomePage : Page
 
         // A rider without their own numbers is asked for them first. Coming back (saved or
         // skipped) does not ask again, so Skip really does skip.
-        if (!home.Profile.HasRiderNumbers && e.NavigationMode != NavigationMode.Back)
+        if (!home.Profile.HasRiderNumbers && askForNumbers)
         {
             Get<INavigationService>().Navigate(typeof(FirstRunPage), home.Profile);
             return;
@@ -78,8 +107,18 @@ public sealed partial class HomePage : Page
         WeekTitle.Text = model.WeekTitle;
         WeekTotals.Text = model.WeekTotals;
         FormLine.Text = model.FormLine;
+        start = model.StartRequest;
+        StartButton.Visibility = start is null ? Visibility.Collapsed : Visibility.Visible;
+        CoachButton.Visibility = model.CanOpenCoach ? Visibility.Visible : Visibility.Collapsed;
         Body.Visibility = Visibility.Visible;
     }
+
+    private void OnStart(object sender, RoutedEventArgs e)
+    {
+        if (start is not null) Get<INavigationService>().Navigate(typeof(RidePage), start);
+    }
+
+    private void OnCoach(object sender, RoutedEventArgs e) => Get<INavigationService>().Navigate(typeof(CoachPage));
 
     private void ShowStatus(InfoBarSeverity severity, string message)
     {
