@@ -160,12 +160,14 @@ public sealed partial class RidePage : Page
 
     /// <summary>
     /// Ends the ride once (the running timer marks a ride not yet ended), releases the trainer and
-    /// hands the ride to the completion view model.
+    /// the keep-awake, and hands the ride to the completion view model.
     /// </summary>
     private async Task EndRideAsync()
     {
         if (ride is null || completion is null || !timer.IsEnabled) return;
         timer.Stop();
+        awake?.Dispose();
+        awake = null;
         var completed = ride.IsComplete;
         ride.Stop();
         Render();
