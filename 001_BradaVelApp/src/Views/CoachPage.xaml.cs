@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
@@ -56,6 +57,13 @@ public sealed partial class CoachPage : Page
             return;
         }
 
+        // Consent once given is on the rider's profile, so the page goes straight to loading.
+        if ((await Get<UserProfileRepository>().LoadAsync()).Value?.Value.AiConsentGrantedAtMillis is not null)
+        {
+            await LoadAsync();
+            return;
+        }
+
         Render();
     }
 
@@ -84,6 +92,12 @@ public sealed partial class CoachPage : Page
             return;
         }
 
+        await LoadAsync();
+    }
+
+    /// <summary>Loads the context; a failed load goes back to the consent step, whose button tries again.</summary>
+    private async Task LoadAsync()
+    {
         state = CoachState.Loading;
         Render();
         context = await Source.LoadAsync();

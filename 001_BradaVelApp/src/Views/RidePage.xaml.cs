@@ -39,6 +39,9 @@ public sealed partial class RidePage : Page
 
     private TrainerControl? trainer => coordinator?.Trainer;
 
+    /// <summary>The last target sent; a tick sends none while it is still out, so sends do not queue.</summary>
+    private Task sending = Task.CompletedTask;
+
     public RidePage()
     {
         InitializeComponent();
@@ -92,7 +95,7 @@ public sealed partial class RidePage : Page
     protected override void OnNavigatedFrom(NavigationEventArgs e)
     {
         base.OnNavigatedFrom(e);
-        if (timer.IsEnabled && actuator is null && trainer is { CanControl: true } control)
+        if (timer.IsEnabled && actuator is null && trainer is { Mode: TrainerControlMode.Ftms } control)
             _ = control.StopWorkoutAsync();
         timer.Stop();
         awake?.Dispose();
@@ -107,10 +110,10 @@ public sealed partial class RidePage : Page
             _ = EndRideAsync();
         }
         // A scenario never commands real hardware. A trainer that connects mid ride gets the next
-        // second's target.
-        else if (actuator is null && trainer is { CanControl: true } control)
+        // second's target; TrainerControl asks for control again where it was refused or lost.
+        else if (actuator is null && trainer is { Mode: TrainerControlMode.Ftms } control && sending.IsCompleted)
         {
-            _ = control.SetTargetPowerAsync(ride.Progress!.TargetPowerWatts);
+            sending = control.SetTargetPowerAsync(ride.Progress!.TargetPowerWatts);
         }
         Render();
     }
@@ -171,14 +174,16 @@ public sealed partial class RidePage : Page
         var completed = ride.IsComplete;
         ride.Stop();
         Render();
-        if (actuator is null && trainer is { CanControl: true } control)
+        if (actuator is null && trainer is { Mode: TrainerControlMode.Ftms } control)
             await control.StopWorkoutAsync();
 
         SummaryScrim.Visibility = Visibility.Visible;
         SummaryTitle.Text = completed ? "Workout complete" : "Ride finished";
         SummaryStats.Text = Totals.Text;
+        // Started before the render, so an automatic save shows its "Saving…" at once.
+        var finishing = completion.FinishAsync();
         RenderSummary();
-        await completion.FinishAsync();
+        await finishing;
         RenderSummary();
     }
 

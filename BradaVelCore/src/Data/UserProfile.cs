@@ -20,6 +20,10 @@ public sealed record UserProfile
     public bool HasRiderNumbers { get; init; }
 
     public bool CoachIntroDismissed { get; init; }
+
+    /// <summary>When the rider agreed to the coach's AI use; null until then. Written on its own, not with the settings.</summary>
+    public long? AiConsentGrantedAtMillis { get; init; }
+
     public FirstDayOfTheWeek FirstDayOfTheWeek { get; init; } = FirstDayOfTheWeek.Monday;
 
     /// <summary>The stamp this platform's client last wrote under <c>clients.windows</c>.</summary>
@@ -39,6 +43,7 @@ public sealed record UserProfile
             DisplayTargetsAsPercent = FirestoreValue.Bool(FirestoreValue.Get(fields, "displayTargetsAsPercent")) ?? false,
             HasRiderNumbers = FirestoreValue.Bool(FirestoreValue.Get(fields, "hasRiderNumbers")) ?? false,
             CoachIntroDismissed = FirestoreValue.Bool(FirestoreValue.Get(fields, "coachIntroDismissed")) ?? false,
+            AiConsentGrantedAtMillis = FirestoreValue.Int64(FirestoreValue.Get(fields, "aiConsentGrantedAtMillis")),
             FirstDayOfTheWeek = FirestoreValue.String(FirestoreValue.Get(fields, "firstDayOfTheWeek")) == "sunday"
                 ? FirstDayOfTheWeek.Sunday
                 : FirstDayOfTheWeek.Monday,

@@ -1,5 +1,4 @@
 using System.Text.Json.Nodes;
-using BradaVel.Backend;
 using BradaVel.Backend.Repositories;
 using BradaVel.Core.Activity;
 using BradaVel.Core.Ai;
@@ -9,8 +8,6 @@ using BradaVel.Core.Plan;
 using BradaVel.Core.Training;
 using BradaVel.Core.Workouts;
 using BradaVel.Tests.Plans;
-using BradaVel.Tests.Support;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace BradaVel.Tests.Coaching;
 
@@ -54,10 +51,9 @@ public sealed class CoachTests
         Assert.Contains("FTP 250 W", context.Athlete.PromptBlock);
         Assert.Contains("Threshold", context.Athlete.PromptBlock);
 
+        Assert.Null(context.Profile.AiConsentGrantedAtMillis);
         Assert.True(await coach.GrantConsentAsync());
-        var store = (await StandInServer.AppAsync()).Services.GetRequiredService<FirebaseStandIn.DocumentStore>();
-        var profile = store.Get($"projects/{FirebaseConfig.Default.ProjectId}/databases/(default)/documents/users/{rig.Rider.Uid()}")!;
-        Assert.True(profile.Fields.ContainsKey("aiConsentGrantedAtMillis"));
+        Assert.NotNull((await rig.Profiles.LoadAsync()).Value!.Value.AiConsentGrantedAtMillis);
 
         rig.Rider.Session.SignOut();
         Assert.False(await coach.GrantConsentAsync());
