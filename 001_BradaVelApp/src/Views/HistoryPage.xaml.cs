@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
@@ -17,19 +18,31 @@ namespace BradaVel.App.Views;
 /// </summary>
 public sealed partial class HistoryPage : Page
 {
+    private readonly CoalescedReload reloads;
     private HistoryViewModel? model;
 
     public HistoryPage()
     {
         InitializeComponent();
+        reloads = new CoalescedReload(DispatcherQueue, LoadAsync);
     }
 
-    protected override async void OnNavigatedTo(NavigationEventArgs e)
+    protected override void OnNavigatedTo(NavigationEventArgs e)
     {
         base.OnNavigatedTo(e);
 
         model = new HistoryViewModel(Get<IHistoryDataSource>(), () => DateTimeOffset.UtcNow);
         Get<IChangeNotifier>().Changed += OnChanged;
+        reloads.Request();
+    }
+
+    private async Task LoadAsync()
+    {
+        if (model is null)
+        {
+            return;
+        }
+
         await model.LoadAsync();
         LoadingRing.IsActive = false;
         LoadingRing.Visibility = Visibility.Collapsed;
@@ -44,26 +57,15 @@ public sealed partial class HistoryPage : Page
     }
 
     /// <summary>
-    /// The listener raises this on its own background loop, so the reload is queued onto the
-    /// page's thread.
+    /// The listener raises this on its own background loop; the reload is queued onto the page's
+    /// thread, one at a time.
     /// </summary>
     private void OnChanged(object? sender, string collection)
     {
-        if (collection != "rides")
+        if (collection == "rides")
         {
-            return;
+            reloads.Request();
         }
-
-        DispatcherQueue.TryEnqueue(async () =>
-        {
-            if (model is null)
-            {
-                return;
-            }
-
-            await model.LoadAsync();
-            Render();
-        });
     }
 
     /// <summary>
