@@ -5,6 +5,11 @@ namespace BradaVel.App;
 /// </summary>
 public static class AppInfo
 {
-    public static string Version { get; } =
-        (typeof(AppInfo).Assembly.GetName().Version ?? new System.Version(0, 0, 0)).ToString(3);
+    private static readonly System.Version AssemblyVersion = typeof(AppInfo).Assembly.GetName().Version ?? new System.Version(0, 0, 0);
+
+    public static string Version { get; } = AssemblyVersion.ToString(3);
+
+    /// <summary>The stamp the profile records for this client: the version, and the assembly's fourth part as the build.</summary>
+    public static Core.Data.ClientBuild ClientBuild { get; } =
+        new(Version, System.Math.Max(AssemblyVersion.Revision, 0).ToString(System.Globalization.CultureInfo.InvariantCulture));
 }
