@@ -96,14 +96,29 @@ public sealed partial class PlanWizardViewModel : ObservableObject
         // CanGenerate, CanSave and summaries refresh too.
         OnPropertyChanged(string.Empty);
 
-        // A null plan means the coach could not build one; an exception or cancellation escapes
-        // and leaves the state at Generating.
-        var plan = await _builder.GenerateAsync(Goal, Intensity, Weeks, DaysPerWeek, cancellation);
+        // A null plan means the coach could not build one; a build that throws or is cancelled
+        // fails the same way, so the wizard can build again.
+        var asked = (Goal, Intensity, Weeks, DaysPerWeek);
+        TrainingPlan? plan;
+        try
+        {
+            plan = await _builder.GenerateAsync(Goal, Intensity, Weeks, DaysPerWeek, cancellation);
+        }
+        catch (Exception)
+        {
+            plan = null;
+        }
 
         if (plan is null)
         {
             State = PlanWizardState.Failed;
             Status = "The coach could not build a plan from that. Try again, or change what you asked for.";
+        }
+        else if (asked != (Goal, Intensity, Weeks, DaysPerWeek))
+        {
+            // The answers changed while it was built: it answers a question nobody is asking any more.
+            State = PlanWizardState.Choosing;
+            Status = "Your plan changed — build it again to see the new one.";
         }
         else
         {
@@ -127,7 +142,16 @@ public sealed partial class PlanWizardViewModel : ObservableObject
         State = PlanWizardState.Saving;
         OnPropertyChanged(string.Empty);
 
-        var saved = await _builder.SaveAsync(plan, cancellation);
+        // A save that throws or is cancelled failed like one that returns false.
+        bool saved;
+        try
+        {
+            saved = await _builder.SaveAsync(plan, cancellation);
+        }
+        catch (Exception)
+        {
+            saved = false;
+        }
 
         if (saved)
         {
@@ -170,9 +194,9 @@ public sealed partial class PlanWizardViewModel : ObservableObject
 
         Proposed = null;
         State = PlanWizardState.Choosing;
-        // No blanket notification follows here, but the property change that called this already
-        // raised its own.
         Status = "Your plan changed — build it again to see the new one.";
+        // The computed CanGenerate, CanSave and summaries refresh too.
+        OnPropertyChanged(string.Empty);
     }
 
     partial void OnGoalChanged(PlanGoal value) => InvalidateProposal();

@@ -122,9 +122,25 @@ public sealed partial class RideCompletionViewModel(
 
         // The .fit file does not wait for the network, and a failed export
         // never costs the ride itself: it is written locally first.
-        ExportedPath = exporter?.Export(ride, riderWeightKg);
+        try
+        {
+            ExportedPath = exporter?.Export(ride, riderWeightKg);
+        }
+        catch (Exception)
+        {
+            ExportedPath = null;
+        }
 
-        RideStoreOutcome outcome = await store.SaveAsync(ride, cancellation);
+        // A save that throws or is cancelled failed, so the rider can try again.
+        RideStoreOutcome outcome;
+        try
+        {
+            outcome = await store.SaveAsync(ride, cancellation);
+        }
+        catch (Exception)
+        {
+            outcome = RideStoreOutcome.Failed;
+        }
         switch (outcome)
         {
             case RideStoreOutcome.Saved:

@@ -193,7 +193,7 @@ public sealed class PlanTests
     }
 
     [Fact]
-    public async Task WizardFailsWhenTheAiProxyRefusesTheRider()
+    public async Task WizardFailsWhenTheAiProxyRefusesTheRiderOrTheBuildIsCancelled()
     {
         using var rig = await PlanRig.NewAsync();
         var wizard = new PlanWizardViewModel(rig.Builder(new AnthropicHttpClient(StandInServer.Http, _ => Task.FromResult("not-a-token"))));
@@ -203,6 +203,10 @@ public sealed class PlanTests
         Assert.Equal(PlanWizardState.Failed, wizard.State);
         Assert.Null(wizard.Proposed);
         Assert.True(wizard.CanGenerate);
+
+        var cancelled = new PlanWizardViewModel(rig.Builder());
+        await cancelled.GenerateAsync(new CancellationToken(canceled: true));
+        Assert.Equal((PlanWizardState.Failed, true), (cancelled.State, cancelled.CanGenerate));
     }
 
     [Fact]

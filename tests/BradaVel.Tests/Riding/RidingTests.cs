@@ -196,6 +196,39 @@ public sealed class RidingTests : IDisposable
     }
 
     [Fact]
+    public async Task ASaveThatThrowsFailsAndARetrySavesThoughTheFitExportThrows()
+    {
+        var rider = await StandInServer.NewRiderAsync();
+        var hud = Hud(Short());
+        while (hud.Tick()) { }
+        var completion = new RideCompletionViewModel(hud, new FirstSaveThrows(Stack(rider).Store), new BrokenDisk());
+
+        await completion.FinishAsync();
+        Assert.Equal((RideCompletionState.Failed, true, null), (completion.State, completion.CanRetry, completion.ExportedPath));
+
+        await completion.SaveAsync();
+        Assert.Equal(RideCompletionState.Saved, completion.State);
+        Assert.Single(await ServerRides(rider));
+    }
+
+    /// <summary>An exporter whose write fails with something other than an I/O error.</summary>
+    private sealed class BrokenDisk : IRideFileExporter
+    {
+        public string? Export(Ride ride, int riderWeightKg) => throw new InvalidOperationException("disk write error");
+    }
+
+    /// <summary>The app's ride store whose first save throws, as a full disk under its offline queue would.</summary>
+    private sealed class FirstSaveThrows(IRideStore store) : IRideStore
+    {
+        private int saves;
+
+        public Task<RideStoreOutcome> SaveAsync(Ride ride, CancellationToken cancellation = default) =>
+            saves++ == 0 ? throw new IOException("disk full") : store.SaveAsync(ride, cancellation);
+
+        public Task<RideStoreOutcome> SaveFtpAsync(int ftpWatts, CancellationToken cancellation = default) => store.SaveFtpAsync(ftpWatts, cancellation);
+    }
+
+    [Fact]
     public void SkippingJumpsToTheNextIntervalRecordingNothingAndSkippingTheLastEndsTheRide()
     {
         var hud = Hud(Short());
