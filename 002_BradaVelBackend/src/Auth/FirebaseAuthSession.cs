@@ -129,7 +129,14 @@ public sealed class FirebaseAuthSession
                 return this.current.IdToken;
             }
 
-            var result = await this.client.RefreshAsync(this.current.RefreshToken, cancellation);
+            var refreshing = this.current;
+            var result = await this.client.RefreshAsync(refreshing.RefreshToken, cancellation);
+            // A sign-out or another sign-in while the refresh was on the network ended the session
+            // it renews, so its answer is dropped and the session now current is kept.
+            if (!ReferenceEquals(this.current, refreshing))
+            {
+                return this.current?.IdToken;
+            }
             if (!result.Succeeded)
             {
                 if (result.Failure is AuthFailure.InvalidCredentials)

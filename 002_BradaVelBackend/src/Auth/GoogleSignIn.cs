@@ -81,10 +81,11 @@ public sealed class GoogleSignIn
 
             return await this.identity.SignInWithGoogleAsync(idToken, cancellation);
         }
-        catch (OperationCanceledException)
+        catch (OperationCanceledException) when (linked.IsCancellationRequested)
         {
             // Telling the two apart: only the timer firing without caller cancellation is
-            // TimedOut; caller cancellation reports failure None.
+            // TimedOut; caller cancellation reports failure None. A cancel neither of them asked
+            // for is an HTTP timeout, a Network failure below.
             return expiry.IsCancellationRequested && !cancellation.IsCancellationRequested
                 ? AuthResult.Failed(AuthFailure.TimedOut, "timed out waiting for the browser")
                 : AuthResult.Failed(AuthFailure.None, "cancelled");

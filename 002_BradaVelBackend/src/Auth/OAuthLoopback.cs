@@ -70,13 +70,14 @@ public sealed class LoopbackListener : IDisposable
         // Only the first request is handled; code, state and error are returned unchecked, so the
         // caller must compare state.
         var query = context.Request.QueryString;
-        const string page = """
+        var heading = query["error"] is null ? "You are signed in" : "Sign-in was not completed";
+        var page = $"""
             <!doctype html><meta charset="utf-8">
             <title>BradaVel</title>
             <body style="font-family:system-ui;background:#0e1113;color:#e9edf1;
                          display:grid;place-items:center;height:100vh;margin:0">
             <div style="text-align:center">
-              <h2 style="font-weight:600">You are signed in</h2>
+              <h2 style="font-weight:600">{heading}</h2>
               <p style="opacity:.7">You can close this tab and go back to BradaVel.</p>
             </div>
             """;

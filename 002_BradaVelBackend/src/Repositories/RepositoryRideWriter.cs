@@ -25,6 +25,11 @@ public sealed class RepositoryRideWriter : IRideWriting
         return result.Value!.Id;
     }
 
-    public async Task DeleteRideAsync(string id) =>
-        await rides.DeleteAsync(id);
+    public async Task DeleteRideAsync(string id)
+    {
+        var result = await rides.DeleteAsync(id);
+        // A failed delete is raised the same way, so the caller never believes the ride is gone.
+        if (!result.Succeeded)
+            throw new InvalidOperationException(result.Outcome.ToString());
+    }
 }

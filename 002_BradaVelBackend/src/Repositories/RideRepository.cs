@@ -127,7 +127,8 @@ public sealed class RideRepository
             && Ride.FromDocument(rideId, cached.Fields) is { } whole)
             return new(whole, FirestoreOutcome.Ok);
 
-        return new(null, live.Outcome, live.RawError);
+        // A document that answered but is no ride is an error, not a success without a value.
+        return new(null, live.Succeeded ? FirestoreOutcome.Error : live.Outcome, live.RawError);
     }
 
     /// <summary>Delete a ride.</summary>

@@ -102,9 +102,10 @@ public sealed class TrainingPlanRepository
     /// waiting for a ride that'll never come.</summary>
     public Task<FirestoreResult<bool>> MarkSkippedAsync(string planId, string scheduledId, CancellationToken cancellation = default(CancellationToken))
     {
-        // CompletedRideId is kept as it is, so a workout can end up both skipped and completed.
+        // Skipping also clears CompletedRideId, so a workout is never both skipped and completed.
         return PatchScheduledAsync(planId, (IReadOnlyList<ScheduledWorkout> list) => new List<ScheduledWorkout>(list.Select((ScheduledWorkout w) => (!(w.Id == scheduledId)) ? w : (w with
         {
+            CompletedRideId = null,
             Skipped = true
         }))), cancellation);
     }

@@ -74,11 +74,15 @@ public sealed class UserProfileRepository(
       cancellation
     );
     if (saved.Succeeded) {
-      // Mirror what was sent into the cached copy.
-      cache?.Put(
-        uid, Collection,
-        new FirestoreDocument(DocumentId, profile.ToSettingsDocument(), null)
+      // Mirror what was sent over the cached copy, as the server merges it into the document.
+      var merged = new Dictionary<string, object?>(
+        cache?.Read(uid, Collection).FirstOrDefault()?.Fields ?? new Dictionary<string, object?>(),
+        StringComparer.Ordinal
       );
+      foreach (var (key, value) in profile.ToSettingsDocument()) {
+        merged[key] = value;
+      }
+      cache?.Put(uid, Collection, new FirestoreDocument(DocumentId, merged, null));
     }
     return saved;
   }

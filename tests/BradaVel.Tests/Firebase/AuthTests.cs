@@ -55,6 +55,22 @@ public sealed class AuthTests
     }
 
     [Fact]
+    public async Task ASignOutWhileTheRefreshIsOnTheNetworkStaysSignedOut()
+    {
+        await StandInServer.AppAsync();
+        var now = DateTimeOffset.UtcNow;
+        var store = new InMemoryTokenStore();
+        var network = new Network();
+        var session = new FirebaseAuthSession(new IdentityToolkitClient(new HttpClient(network), FirebaseConfig.Default, () => now), store, () => now);
+        await session.SignUpAsync(NewEmail(), "secret1");
+        network.Sending = request => { if (request.RequestUri!.AbsolutePath.EndsWith("/token")) session.SignOut(); };
+
+        now = now.AddMinutes(59.5);
+        Assert.Null(await session.GetIdTokenAsync());
+        Assert.Equal((false, null), (session.IsSignedIn, store.Read()));
+    }
+
+    [Fact]
     public async Task StoredRefreshTokenRestoresTheSessionUntilSignOut()
     {
         await StandInServer.AppAsync();

@@ -82,6 +82,8 @@ public sealed class RepositoryTests : IDisposable
         Assert.Equal(Freshness.Live, all.Freshness);
         Assert.Equal(["Evening", "Morning"], all.Value.Select(r => r.Name));
         Assert.Equal(Ride("Morning", 1_000) with { Id = morning.Id }, (await rides.LoadAsync(morning.Id)).Value);
+        Assert.True((await rider.Firestore.SetAsync($"users/{rider.Uid()}/rides/undated", new Dictionary<string, object?> { ["name"] = "Undated" })).Succeeded);
+        Assert.Equal(FirestoreOutcome.Error, (await rides.LoadAsync("undated")).Outcome);
 
         Assert.True((await rides.DeleteAsync(morning.Id)).Succeeded);
         Assert.Equal(FirestoreOutcome.Missing, (await rides.LoadAsync(morning.Id)).Outcome);
