@@ -290,10 +290,14 @@ public partial class App : Application
             session.Changed += async (_, _) =>
             {
                 // Stopping first keeps at most one listener open. On sign-out uid is null, so the
-                // listener stays stopped.
-                await notifier.StopAsync();
-                var uid = session.UserId;
-                if (uid is not null) await notifier.StartAsync(uid);
+                // listener stays stopped. A failure here is logged like one at launch.
+                try
+                {
+                    await notifier.StopAsync();
+                    var uid = session.UserId;
+                    if (uid is not null) await notifier.StartAsync(uid);
+                }
+                catch (Exception ex) { Log("WatchForChanges", ex); }
             };
             var existing = session.UserId;
             if (existing is not null) await notifier.StartAsync(existing);
@@ -313,7 +317,11 @@ public partial class App : Application
             var rides = (Backend.Repositories.RideRepository)Services.GetService(typeof(Backend.Repositories.RideRepository))!;
             // Writes are flushed only while a user is signed in. Each session change that leaves a
             // user signed in triggers another replay.
-            session.Changed += async (_, _) => { if (session.UserId != null) await rides.FlushPendingAsync(); };
+            session.Changed += async (_, _) =>
+            {
+                try { if (session.UserId != null) await rides.FlushPendingAsync(); }
+                catch (Exception ex) { Log("FlushPendingWrites", ex); }
+            };
             if (session.UserId != null) await rides.FlushPendingAsync();
         }
         catch (Exception ex) { Log("FlushPendingWrites", ex); }

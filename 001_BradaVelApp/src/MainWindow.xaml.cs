@@ -71,7 +71,9 @@ public sealed partial class MainWindow : Window
 
     private void OnWindowChanged(AppWindow sender, AppWindowChangedEventArgs args)
     {
-        if (!args.DidPositionChange && !args.DidSizeChange)
+        // A minimized window's off-screen position and size are never the ones it returns to.
+        if (!args.DidPositionChange && !args.DidSizeChange
+            || sender.Presenter is OverlappedPresenter { State: OverlappedPresenterState.Minimized })
         {
             return;
         }

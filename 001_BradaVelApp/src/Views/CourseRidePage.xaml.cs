@@ -92,7 +92,7 @@ public sealed partial class CourseRidePage : Page
                                        DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
                                        () => profile.Units,
                                        warmupSeconds: request.WarmupSeconds,
-                                       sendGrade: (trainer?.CanControl ?? false) ? SendGrade : null,
+                                       sendGrade: SendGrade,
                                        difficultyFactor: profile.TrainerDifficultyPercent / 100.0);
 
         if (trainer?.CanControl ?? false)
@@ -126,7 +126,9 @@ public sealed partial class CourseRidePage : Page
     protected override void OnNavigatedFrom(NavigationEventArgs e)
     {
         base.OnNavigatedFrom(e);
-        // Both timers and the keep-awake lock end when the page is left.
+        // Both timers and the keep-awake lock end when the page is left, and a ride still running
+        // takes the trainer out of the course workout, as finishing does.
+        if (timer.IsEnabled) _ = ReleaseTrainerAsync();
         timer.Stop();
         awake?.Dispose();
         awake = null;

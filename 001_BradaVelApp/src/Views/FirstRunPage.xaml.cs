@@ -53,9 +53,12 @@ public sealed partial class FirstRunPage : Page
             return true;
         });
 
-        FtpBox.Value = model.FtpWatts;
-        WeightBox.Value = model.WeightKg;
-        MaxHrBox.Value = model.MaxHr;
+        // Read before the boxes are filled: each fill runs OnNumberChanged, which reads all three
+        // boxes into the model, the ones still empty as 0.
+        var (ftp, weight, maxHr) = (model.FtpWatts, model.WeightKg, model.MaxHr);
+        FtpBox.Value = ftp;
+        WeightBox.Value = weight;
+        MaxHrBox.Value = maxHr;
         ImperialToggle.IsOn = model.Imperial;
     }
 
