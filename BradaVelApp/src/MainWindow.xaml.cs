@@ -148,7 +148,7 @@ public sealed partial class MainWindow : Window
 
         text.AppendLine().AppendLine("EXCEPTION").AppendLine(ex.ToString());
 
-        var scroller = new Microsoft.UI.Xaml.Controls.ScrollViewer
+        return new Microsoft.UI.Xaml.Controls.ScrollViewer
         {
             Padding = new Microsoft.UI.Xaml.Thickness(24),
             Content = new Microsoft.UI.Xaml.Controls.TextBlock
@@ -159,7 +159,6 @@ public sealed partial class MainWindow : Window
                 FontSize = 12,
             },
         };
-        return scroller;
     }
 
     /// <summary>
