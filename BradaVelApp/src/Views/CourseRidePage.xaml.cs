@@ -29,8 +29,6 @@ public sealed partial class CourseRidePage : Page
     private RideCompletionViewModel? completion;
     private readonly DispatcherTimer timer = new() { Interval = TimeSpan.FromSeconds(1) };
 
-    private BradaVel.Core.Courses.CoursePreview? preview;
-
     /// <summary>The device coordinator whose trainer receives the road grade.</summary>
     private BleCoordinator? coordinator;
 
@@ -109,8 +107,7 @@ public sealed partial class CourseRidePage : Page
             riderWeightKg: profile.WeightKg);
 
         CourseName.Text = request.Course.Name;
-        this.preview = BradaVel.Core.Courses.CoursePreviewFactory.Preview(request.Course);
-        Profile.Preview = this.preview;
+        Profile.Preview = BradaVel.Core.Courses.CoursePreviewFactory.Preview(request.Course);
         var route = CourseRoute.Coordinates(request.Course);
         Route.Coordinates = route;
         // The route sketch is hidden for a course without coordinates.
