@@ -49,7 +49,7 @@ public sealed class WorkoutProfileChart : Grid
     /// The highest interval power in percent-FTP — the value that maps to full bar height.
     /// </summary>
     private static double CeilingPercent(WorkoutDefinition workout) =>
-        Math.Max(1.0, workout.Intervals.Max(i => (double)i.TargetPowerPercentFtp));
+        Math.Max(1.0, workout.Intervals.Max(i => i.TargetPowerPercentFtp));
 
     private void Rebuild()
     {
