@@ -31,24 +31,24 @@ public sealed partial class SettingsPage : Page
         var repository = (Backend.Repositories.UserProfileRepository)App.Services.GetService(typeof(Backend.Repositories.UserProfileRepository))!;
         var appSettings = (ISettingsStore)App.Services.GetService(typeof(ISettingsStore))!;
 
-        var profile = await repository.LoadAsync();
+        var loaded = await repository.LoadAsync();
         var cachedProfile = appSettings.Load().CachedProfile;
 
         // With neither a live nor a cached profile, model stays null, so every handler returns
         // early and nothing can be edited.
-        if (!profile.Succeeded && cachedProfile is null)
+        if (!loaded.Succeeded && cachedProfile is null)
         {
             ShowStatus(InfoBarSeverity.Warning, "Could not load your profile. Settings will open once you are back online.");
             return;
         }
 
-        if (!profile.Succeeded || profile.Value.Freshness == Backend.Repositories.Freshness.Cached)
+        if (!loaded.Succeeded || loaded.Value.Freshness == Backend.Repositories.Freshness.Cached)
         {
             ShowStatus(InfoBarSeverity.Informational, "Showing your last known settings — changes will sync when you are back online.");
         }
 
         // The early return above means the cached profile is non-null whenever the load failed.
-        model = new(profile.Value?.Value ?? cachedProfile!, appSettings, SaveProfile, AppInfo.Version);
+        model = new(loaded.Value?.Value ?? cachedProfile!, appSettings, SaveProfile, AppInfo.Version);
         Fill();
     }
 
