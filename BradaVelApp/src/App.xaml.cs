@@ -124,7 +124,7 @@ public partial class App : Application
             () => sp.GetRequiredService<BleCoordinator>().Trainer?.Mode,
             () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
             AppInfo.Version,
-            s => sp.GetRequiredService<TrainerDiagnosticsRepository>().SaveAsync(s),
+            session => sp.GetRequiredService<TrainerDiagnosticsRepository>().SaveAsync(session),
             note => Log("ble", note)));
         // BleCoordinator — owns one IBleTransport.
         services.AddSingleton(sp => new BleCoordinator(
