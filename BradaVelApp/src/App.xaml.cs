@@ -106,7 +106,7 @@ public partial class App : Application
             sp.GetRequiredService<RideRepository>(),
             sp.GetRequiredService<UserProfileRepository>(),
             sp.GetRequiredService<TrainingPlanRepository>()));
-        // FIT export + keep-awake (ride-screen parity).
+        // FIT export + keep-awake for the ride screens.
         services.AddSingleton<IRideFileExporter>(_ => new FitFileExporter());
         services.AddSingleton<IKeepAwake>(_ => WindowsKeepAwake.Create());
         // BLE radio abstraction — WinRtBleTransport sits behind the interface so app logic stays unit-testable.
