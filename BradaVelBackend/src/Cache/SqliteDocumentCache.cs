@@ -7,8 +7,8 @@ using BradaVel.Backend.Firestore;
 namespace BradaVel.Backend.Cache;
 
 /// <summary>
-/// Why: 로컬-퍼스트(결정 #7) — 사본이 마지막 세션을 견딘다.
-/// 손실 방지: 쓰기가 끝난 뒤에만 캐시를 갱신한다(#80) —
+/// Why: 로컬-퍼스트 — 사본이 마지막 세션을 견딘다.
+/// 손실 방지: 쓰기가 끝난 뒤에만 캐시를 갱신한다 —
 /// 서버에 닿지 못한 기록은 캐시(사본)와 섞이지 않아, 재시작 시 거짓 사본을 만들지 않는다.
 /// DB 파일은 %LOCALAPPDATA%\BradaVel\cache.db(override는 테스트용).
 /// </summary>

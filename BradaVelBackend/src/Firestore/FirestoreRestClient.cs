@@ -11,8 +11,8 @@ using BradaVel.Backend.Auth;
 namespace BradaVel.Backend.Firestore;
 
 /// <summary>
-/// Why: HTTP를 직접 다루는 Firestore 클라이언트 (ADR-0004).
-/// 손실 방지: 조건부 쓰기(#74)와 매핑 규약(#77)을 그대로 탄다.
+/// Why: HTTP를 직접 다루는 Firestore 클라이언트.
+/// 손실 방지: 조건부 쓰기와 매핑 규약을 그대로 탄다.
 /// </summary>
 public sealed class FirestoreRestClient
 {

@@ -3,7 +3,7 @@ using BradaVel.Presentation.Coach;
 
 namespace BradaVel.Backend.Repositories;
 
-/// <summary>Thin pass-through adapter to adapt backend session to the presentation-layer seam (ADR-0060). The real session state and proposal tracking lives in the core; this adapter simply exposes it to the presentation layer without duplicating logic.</summary>
+/// <summary>Thin pass-through adapter to adapt backend session to the presentation-layer seam. The real session state and proposal tracking lives in the core; this adapter simply exposes it to the presentation layer without duplicating logic.</summary>
 public sealed class AiChatSessionAdapter(AiWorkoutChatSession session) : IAiChatSession
 {
     public ChatProposal Opener => session.Opener;

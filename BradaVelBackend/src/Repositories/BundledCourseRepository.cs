@@ -7,7 +7,7 @@ namespace BradaVel.Backend.Repositories;
 
 /// <summary>
 /// Fetches the shared, read-only <c>bundledCourses/</c> catalog of multi-day courses - the
-/// Firestore counterpart to the built-in <c>BundledCourseCatalog.Default</c> (ADR-0106).
+/// Firestore counterpart to the built-in <c>BundledCourseCatalog.Default</c>.
 /// Both rules accept any signed-in user, so this works online the moment a course is
 /// published; offline it falls back to the shared cache scope, like the other shared
 /// collections.

@@ -7,7 +7,7 @@ namespace BradaVel.Backend.Repositories;
 
 /// <summary>
 /// Fetches the shared, read-only <c>bundledWorkouts/</c> catalog, whose rules accept any
-/// signed-in user, so this works online and (through the cache) offline (ADR-0073 phase 2).
+/// signed-in user, so this works online and (through the cache) offline.
 /// </summary>
 public sealed class BundledWorkoutRepository
 {

@@ -4,7 +4,7 @@ using BradaVel.Core.Fit;
 namespace BradaVel.Backend.Repositories;
 
 /// <summary>Adapts backend rides repo to the core's write-only seam, so
-/// <c>FitFileImporter</c> (core) never references the Firestore backend (ADR-0060
+/// <c>FitFileImporter</c> (core) never references the Firestore backend (a
 /// seam-at-the-edge - the core depends on the interface, the backend supplies the
 /// adapter). Thin: forwards to the <see cref="RideRepository"/> passed in.</summary>
 public sealed class RepositoryRideWriter : IRideWriting
