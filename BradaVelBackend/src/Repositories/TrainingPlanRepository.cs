@@ -356,14 +356,14 @@ public sealed class TrainingPlanRepository
             fields["kind"] = plan.Kind.ToWire();
         }
 
-        PlanEvent? obj = plan.Event;
-        if (obj != null)
+        PlanEvent? planEvent = plan.Event;
+        if (planEvent != null)
         {
-            fields["eventDateMillis"] = obj.DateMillis;
-            fields["eventSummary"] = obj.Summary;
+            fields["eventDateMillis"] = planEvent.DateMillis;
+            fields["eventSummary"] = planEvent.Summary;
             // Profile values are rounded to two decimals, with halves rounded away from zero. For
             // example, 12.345 is stored as 12.35 and -0.005 as -0.01.
-            fields["eventProfile"] = obj.Profile.Select((double h) => Math.Round(h * 100.0, MidpointRounding.AwayFromZero) / 100.0).ToList();
+            fields["eventProfile"] = planEvent.Profile.Select((double h) => Math.Round(h * 100.0, MidpointRounding.AwayFromZero) / 100.0).ToList();
         }
 
         return fields;
