@@ -39,7 +39,7 @@ public sealed class TrainingPlanRepository
         }
 
         // Lists at most 300 plans; any beyond that are not seen and are not cached.
-        FirestoreResult<List<FirestoreDocument>> result = await firestore.ListAsync("users/" + uid + "/trainingPlans", 300, cancellation);
+        FirestoreResult<List<FirestoreDocument>> result = await firestore.ListAsync("users/" + uid + "/" + Collection, 300, cancellation);
         if (result.Succeeded)
         {
             // The full listing replaces the cached collection, which also removes plans deleted on
@@ -176,7 +176,7 @@ public sealed class TrainingPlanRepository
             return new FirestoreResult<IReadOnlyList<TrainingPlan>>(null, FirestoreOutcome.Unauthenticated, null);
         }
 
-        FirestoreResult<List<FirestoreDocument>> result = await firestore.ListAsync("users/" + uid + "/trainingPlans", 300, cancellation);
+        FirestoreResult<List<FirestoreDocument>> result = await firestore.ListAsync("users/" + uid + "/" + Collection, 300, cancellation);
         if (!result.Succeeded)
         {
             return new FirestoreResult<IReadOnlyList<TrainingPlan>>(null, result.Outcome, result.RawError);
@@ -226,7 +226,7 @@ public sealed class TrainingPlanRepository
         int attempt = 0;
         // Runs up to four times in all: the first try plus three retries after a Conflict. Only
         // Conflict loops; any other outcome, success or failure, is returned at once.
-        while (attempt <= 3)
+        while (attempt <= MaxConflictRetries)
         {
             FirestoreResult<FirestoreDocument> read = await firestore.GetAsync(path, cancellation);
             if (!read.Succeeded)
