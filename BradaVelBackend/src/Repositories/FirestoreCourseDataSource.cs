@@ -45,7 +45,7 @@ public sealed class FirestoreCourseDataSource : ICourseDataSource
         var overlay = await this.mine.LoadAllAsync(cancellation);
         var courses = overlay.Succeeded
             ? [.. overlay.Value!.Value, .. bundled]
-            : (IReadOnlyList<Course>)bundled;
+            : bundled;
         // OkFromCache only when the overlay came from cache; the bundled catalogue has no
         // freshness of its own.
         return (courses, overlay.Succeeded && overlay.Value!.Freshness == Freshness.Cached ? CourseLoadOutcome.OkFromCache : CourseLoadOutcome.Ok);
