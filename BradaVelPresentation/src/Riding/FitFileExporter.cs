@@ -7,7 +7,7 @@ namespace BradaVel.Presentation.Riding;
 
 /// <summary>
 /// Writes each saved ride as a .fit file on the rider's PC. The whole format
-/// lives in Core (#189); this class is only the I/O and the file name, and the
+/// lives in Core; this class is only the I/O and the file name, and the
 /// time zone is injectable so tests never depend on the host's time zone.
 /// </summary>
 public sealed class FitFileExporter(string? overrideDirectory = null, TimeZoneInfo? timeZone = null) : IRideFileExporter

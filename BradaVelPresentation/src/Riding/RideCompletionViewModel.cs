@@ -97,7 +97,7 @@ public sealed partial class RideCompletionViewModel(
             return; // a retry while the first attempt is still in flight
         }
 
-        // A simulated ride records nothing (#186): a throwaway test ride must
+        // A simulated ride records nothing: a throwaway test ride must
         // not reshape the rider's recorded fitness, and nobody asked for it to
         // land in their history as a real ride.
         if (isSimulated)
@@ -174,7 +174,7 @@ public sealed partial class RideCompletionViewModel(
 
             // A queued workout is cleared only now, and only if a newer pick
             // has not replaced it — so ending a ride early never costs what
-            // was queued (#184), and an abandoned save keeps its queue. An
+            // was queued, and an abandoned save keeps its queue. An
             // unsaved ride never reaches here, so the confirmed tip survives
             // too. Storage trouble must never cost the ride it was saved for.
             string? queued = queuedWorkoutId;
@@ -215,7 +215,7 @@ public sealed partial class RideCompletionViewModel(
         }
 
         // A simulated ride tested a synthetic rider, not the person logged in
-        // here — its estimate must never replace a real FTP (#186).
+        // here — its estimate must never replace a real FTP.
         if (isSimulated)
         {
             FtpResult = default;

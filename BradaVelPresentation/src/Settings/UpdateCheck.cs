@@ -1,7 +1,7 @@
 namespace BradaVel.Presentation.Settings;
 
 /// <summary>
-/// Decides whether the feed has something worth showing (#179): newer than the
+/// Decides whether the feed has something worth showing: newer than the
 /// running build, and not one the rider already dismissed. It holds no network
 /// and no presentation code, so the whole decision is plain unit-testable .NET.
 /// </summary>
