@@ -123,7 +123,7 @@ public sealed partial class RidePage : Page
         if (ride is null) return;
         IntervalLine.Text = $"{ride.IntervalLine} · {ride.IntervalName} · {ride.IntervalRemaining} left";
         Readings.Text = $"{ride.Power} W · target {ride.Target} W · {ride.Cadence} rpm · {ride.HeartRate} bpm";
-        Totals.Text = $"{ride.Time} · {ride.Tss} TSS · {ride.Calories} kJ";
+        Totals.Text = $"{ride.Time} · {ride.Tss} TSS · {ride.Kilojoules} kJ";
         Profile.CompletedFraction = ride.CompletedFraction;
         PauseButton.Content = ride.State == WorkoutState.Paused ? "Resume" : "Pause";
         StatusText.Text = actuator is not null

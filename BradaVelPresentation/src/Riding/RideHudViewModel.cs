@@ -31,7 +31,7 @@ public sealed partial class RideHudViewModel : ObservableObject, IFinishedRide
     [ObservableProperty] private string _time = "0:00";
     [ObservableProperty] private string _intervalRemaining = "0:00";
     [ObservableProperty] private string _tss = "0";
-    [ObservableProperty] private string _calories = "0";
+    [ObservableProperty] private string _kilojoules = "0";
     [ObservableProperty] private string _intervalLine = string.Empty;
     [ObservableProperty] private string _intervalName = string.Empty;
 
@@ -167,7 +167,7 @@ public sealed partial class RideHudViewModel : ObservableObject, IFinishedRide
     {
         // A free ride has no plan to compare against, so no planned metrics are attached.
         var planned = Workout.IsFreeRide
-            ? (WorkoutMetrics?)null
+            ? null
             : WorkoutDefinitionMetrics.PlannedMetrics(Workout);
         return RideFactory.MakeRide(
             Workout.Name,
@@ -210,7 +210,7 @@ public sealed partial class RideHudViewModel : ObservableObject, IFinishedRide
             : $"Interval {Progress.CurrentIntervalIndex + 1} of {Progress.TotalIntervals}";
         Tss = LiveWorkoutEnergy.Tss(_sampler.Samples, _ftpWatts)
             .ToString(System.Globalization.CultureInfo.InvariantCulture);
-        Calories = LiveWorkoutEnergy.Kilojoules(_sampler.Samples)
+        Kilojoules = LiveWorkoutEnergy.Kilojoules(_sampler.Samples)
             .ToString(System.Globalization.CultureInfo.InvariantCulture);
         // An empty name raises change for every property, which also covers State, Progress,
         // IsComplete and CompletedFraction, since they raise nothing themselves.

@@ -70,7 +70,7 @@ public sealed class RidingTests : IDisposable
         var last = hud.Samples[^1];
         Assert.Equal(("200", "0:25", "0:25", "Interval 2 of 3", "Effort"), (hud.Target, hud.Time, hud.IntervalRemaining, hud.IntervalLine, hud.IntervalName));
         Assert.Equal((last.PowerWatts.ToString(), last.Cadence.ToString(), last.HeartRate.ToString()), (hud.Power, hud.Cadence, hud.HeartRate));
-        Assert.Equal(((int)Math.Round(hud.Samples.Sum(s => s.PowerWatts) / 1000.0)).ToString(), hud.Calories);
+        Assert.Equal(((int)Math.Round(hud.Samples.Sum(s => s.PowerWatts) / 1000.0)).ToString(), hud.Kilojoules);
 
         int ticks = 25;
         while (hud.Tick()) ticks++;
