@@ -31,13 +31,10 @@ public sealed class DebugViewModel
         // ERG targets.
         Scenarios = DebugScenarios.All(ftpWatts());
 
-        var rows = new List<ScenarioRow>();
-        rows.AddRange(
-            Scenarios.Select(s => new ScenarioRow(s.Id, s.Name, s.Description, s.Expectation,
-                Format.Duration(s.Workout.TotalDurationSeconds))));
         // Rows is replaced as a whole, never mutated, so a reader holding the old list keeps a
         // consistent snapshot.
-        Rows = [.. rows];
+        Rows = [.. Scenarios.Select(s => new ScenarioRow(s.Id, s.Name, s.Description, s.Expectation,
+            Format.Duration(s.Workout.TotalDurationSeconds)))];
     }
 
     /// <summary>The scenario with the given id, or null.</summary>

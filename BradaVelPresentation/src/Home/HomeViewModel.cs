@@ -300,23 +300,19 @@ public sealed partial class HomeViewModel : ObservableObject
 
         var days = DailyStats.CurrentWeek(rides, anchor, calendar);
         var weekly = WeeklyStats.CurrentWeek(rides, anchor, calendar);
-        var columns = new List<WeekDayColumn>();
-        columns.AddRange(days.Select(day => new WeekDayColumn(
+        WeekDays = days.Select(day => new WeekDayColumn(
             day.Date,
             day.Date.ToString("ddd", System.Globalization.CultureInfo.CurrentCulture),
             day.Date.ToString("dd/MM", System.Globalization.CultureInfo.InvariantCulture),
             day.TotalSeconds,
             day.DurationSegments,
             day.RideCount,
-            day.Rides)));
-        WeekDays = columns;
+            day.Rides)).ToList();
 
         // Only activity types that have a segment in the displayed week go in the legend, kept in
         // the order of ActivityTypes.All rather than the order they appear.
-        var shown = days.SelectMany(d => d.DurationSegments.Select(s => s.Item1)).ToHashSet();
-        var legend = new List<ActivityType>();
-        legend.AddRange(ActivityTypes.All.Where(shown.Contains));
-        WeekLegend = legend;
+        var shown = days.SelectMany(d => d.DurationSegments.Select(s => s.Type)).ToHashSet();
+        WeekLegend = ActivityTypes.All.Where(shown.Contains).ToList();
 
         // The two nearest weeks get a name; older ones show their first and last dates, and an
         // empty week gets an empty title.
@@ -361,9 +357,7 @@ public sealed partial class HomeViewModel : ObservableObject
         var rows = PlanDay.WeekRows(plan, now, calendar);
         RestOutlook = PlanDay.FormOutlook(rows, state);
 
-        var week = new List<PlannedDayRow>();
-        week.AddRange(rows.Select(PlannedDayRow.Of));
-        RestWeekRows = week;
+        RestWeekRows = rows.Select(PlannedDayRow.Of).ToList();
         // The last outlook point is the end of the plan's week, which the headline form reports.
         FormOutlookPoint? end = RestOutlook.Count > 0 ? RestOutlook[^1] : null;
         // With no outlook points the end form falls back to today's form, and the "by" weekday is
