@@ -177,14 +177,13 @@ public sealed partial class RideCompletionViewModel(
             // was queued, and an abandoned save keeps its queue. An
             // unsaved ride never reaches here, so the confirmed tip survives
             // too. Storage trouble must never cost the ride it was saved for.
-            string? queued = queuedWorkoutId;
-            if (queued is not null && nextWorkouts is not null)
+            if (queuedWorkoutId is not null && nextWorkouts is not null)
             {
                 try
                 {
                     // Cancellation still propagates from here even though the ride is already
                     // saved; every other failure is swallowed.
-                    await nextWorkouts.ClearIfStillAsync(queued, cancellation);
+                    await nextWorkouts.ClearIfStillAsync(queuedWorkoutId, cancellation);
                 }
                 catch (Exception exception) when (exception is not OperationCanceledException)
                 {
