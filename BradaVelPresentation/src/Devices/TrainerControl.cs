@@ -9,13 +9,13 @@ namespace BradaVel.Presentation.Devices;
 /// </summary>
 public sealed class TrainerControl
 {
-    private const byte RequestControl = 0x00;
+    internal const byte RequestControl = 0x00;
     private const byte SetTargetPower = 0x05;
     private const byte StartOrResume = 0x07;
     private const byte StopOrPause = 0x08;
     private const byte SetIndoorBikeSimulation = 0x11;
     private const byte ResponseCode = 0x80;
-    private const byte Success = 0x01;
+    internal const byte Success = 0x01;
     private const byte ControlNotPermitted = 0x05;
 
     /// <summary>Stop or Pause takes 0x01 to stop (0x02 would only pause).</summary>

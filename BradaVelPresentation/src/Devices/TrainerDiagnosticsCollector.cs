@@ -50,8 +50,8 @@ public sealed class TrainerDiagnosticsCollector
                 break;
             // Only responses to request opcode 0 update the control state; a result code of 1
             // counts as granted, and any other code is kept but marks control as not granted.
-            case ErgEvent.ControlResponse { RequestOpcode: 0 } response:
-                lastControlGranted = response.ResultCode == 1;
+            case ErgEvent.ControlResponse { RequestOpcode: TrainerControl.RequestControl } response:
+                lastControlGranted = response.ResultCode == TrainerControl.Success;
                 lastControlResultCode = response.ResultCode;
                 break;
         }
